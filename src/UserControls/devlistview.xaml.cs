@@ -112,6 +112,22 @@ namespace IOTClient.UserControls
             }
         }
 
+        private void SSH_Btn_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (MyDataGrid.SelectedCells.Count > 0)
+                {
+                    DevDataModel model = (DevDataModel)MyDataGrid.SelectedItem;
+                    Messenger.Default.Send(model, ViewMessenger.user_ssh_single_dev);
+                }
+            }
+            catch (Exception ex)
+            {
+                AduMessageBox.Show(ex.Message.ToString(), "SSH_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
+        }
+
         private void AduCheckBox_Click(object sender, RoutedEventArgs e)
         {
             try

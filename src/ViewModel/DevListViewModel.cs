@@ -6,7 +6,7 @@ using IOTClient.Controls.Metro;
 using IOTClient.DataModels;
 using IOTClient.DispatcherHelper;
 using MQTTnet;
-using MQTTnet.Client;
+using System.Buffers;
 using MQTTnet.Formatter;
 using MQTTnet.Packets;
 using Newtonsoft.Json;
@@ -202,10 +202,9 @@ namespace IOTClient.ViewModel
 
             Messenger.Default.Register<string>(this, ViewMessengers.ViewMessenger.user_check_single_dev, (x) =>
             {
-                // The payload is ignored. The count is taken over the whole cache, not just the
-                // visible page.
+                // The payload is ignored. The count is taken over the rows of the visible page.
                 _IsSelectNum = 0;
-                foreach(DevDataModel model in OriginNodeList)
+                foreach(DevDataModel model in DevList)
                 {
                     if(model.isChecked)
                     {
@@ -1442,7 +1441,7 @@ namespace IOTClient.ViewModel
 
                 }
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
-                Refresh_Group(groupName);
+                Refresh_Group(seek_groupId);
             }
             catch (Exception ex)
             {
@@ -1520,12 +1519,7 @@ namespace IOTClient.ViewModel
             }
             catch (Exception ex)
             {
-                // Errors are reported through the add-group result channel with code 255 and the
-                // exception text in groupId.
-                AddGroupRet ret = new AddGroupRet();
-                ret.groupId = ex.Message.ToString();
-                ret.code = 255;
-                Messenger.Default.Send<AddGroupRet>(ret, ViewMessengers.ViewMessenger.user_add_group_ret);
+                Messenger.Default.Send<string>("Mov_Dev_Group:" + ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
             }
         }
@@ -1632,10 +1626,7 @@ namespace IOTClient.ViewModel
             }
             catch (Exception ex)
             {
-                AddGroupRet ret = new AddGroupRet();
-                ret.groupId = ex.Message.ToString();
-                ret.code = 255;
-                Messenger.Default.Send<AddGroupRet>(ret, ViewMessengers.ViewMessenger.user_add_group_ret);
+                Messenger.Default.Send<string>("Share_Dev_To_Single_User:" + ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
             }
         }
@@ -2229,8 +2220,8 @@ namespace IOTClient.ViewModel
                             break;
                         case 3:
                             // Jump targets below 1, including an unparsable index (0), are clamped
-                            // to page 1, and goto_index is set to match. Now_index takes
-                            // goto_index after a successful load.
+                            // to page 1, and goto_index is set to match. Now_index takes the
+                            // loaded page after a successful load.
                             if (now_index_int <= 1)
                             {
                                 now_index_int = 1;
@@ -2331,7 +2322,7 @@ namespace IOTClient.ViewModel
                                                                 Now_index = (now_index_int + 1).ToString();
                                                                 break;
                                                             case 3:
-                                                                Now_index = goto_index;
+                                                                Now_index = now_index_int.ToString();
                                                                 break;
                                                         }
                                                         
@@ -2518,7 +2509,7 @@ namespace IOTClient.ViewModel
                                                                     Now_index = (now_index_int + 1).ToString();
                                                                     break;
                                                                 case 3:
-                                                                    Now_index = goto_index;
+                                                                    Now_index = now_index_int.ToString();
                                                                     break;
                                                             }
 
@@ -2702,7 +2693,7 @@ namespace IOTClient.ViewModel
                                                                     Now_index = (now_index_int + 1).ToString();
                                                                     break;
                                                                 case 3:
-                                                                    Now_index = goto_index;
+                                                                    Now_index = now_index_int.ToString();
                                                                     break;
                                                             }
 
@@ -2874,7 +2865,7 @@ namespace IOTClient.ViewModel
                                                             Now_index = (now_index_int + 1).ToString();
                                                             break;
                                                         case 3:
-                                                            Now_index = goto_index;
+                                                            Now_index = now_index_int.ToString();
                                                             break;
                                                     }
 
@@ -3520,7 +3511,7 @@ namespace IOTClient.ViewModel
         /// These are the broker endpoint and credentials used by Mqtt_Start. 1883 is the standard
         /// MQTT TCP port.
         /// </summary>
-        private string servertext = "bridge.example";
+        private string servertext = Properties.Settings.Default.mqttServer;
         private int server_port = 1883;
         private string u_sername = "<mqtt-username>";
         private string p_assword = "<mqtt-password>";
@@ -3543,7 +3534,7 @@ namespace IOTClient.ViewModel
             {
                 mqtt_run = true;
 
-                MqttFactory factory = new MqttFactory();
+                MqttClientFactory factory = new MqttClientFactory();
                 // The client ID is the login name. Under MQTT 3.1.1 the broker disconnects an
                 // existing session when a second one connects with the same client ID. A second
                 // login as the same user therefore triggers the first one's disconnect prompt. The
@@ -3705,7 +3696,7 @@ namespace IOTClient.ViewModel
         /// </summary>
         private Task MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs arg)
         {
-            mqttRecv.Add(arg.ApplicationMessage.PayloadSegment.ToArray());
+            mqttRecv.Add(arg.ApplicationMessage.Payload.ToArray());
             return Task.CompletedTask;
         }
        

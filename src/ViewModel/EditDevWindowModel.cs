@@ -15,7 +15,6 @@ using MQTTnet.Adapter;
 using IOTClient.DispatcherHelper;
 using IOTClient.ViewMessengers;
 using IOTClient.DataModels;
-using OpenVPN;
 using IOTClient.Controls.Metro;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

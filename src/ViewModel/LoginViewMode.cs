@@ -728,11 +728,10 @@ namespace IOTClient.ViewModel
                                 Controls.Metro.AduMessageBox.Show(tipsText, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                                 return;
                             }
-                            // An empty new password shows the same text as an empty account.
                             if (passwordNew.Password.Length == 0)
                             {
                                 String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                                String tipsText = myresourcedictionary["Lang_User_Can_Not_Null"] as string;
+                                String tipsText = myresourcedictionary["Lang_Password_Can_Not_Null"] as string;
                                 Controls.Metro.AduMessageBox.Show(tipsText, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                                 return;
                             }

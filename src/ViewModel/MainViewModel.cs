@@ -42,7 +42,7 @@ namespace IOTClient.ViewModel
         private void Sub_View_Messenger()
         {
             //用户登录成功
-            Messenger.Default.Register<string>(this, (x) =>
+            Messenger.Default.Register<string>(this, ViewMessenger.login_successful, (x) =>
             {
                 // The device list view is shown first, then its data is requested, and the header
                 // turns blue last.
@@ -51,33 +51,33 @@ namespace IOTClient.ViewModel
                 // list.
                 Messenger.Default.Send<string>("", ViewMessenger.req_user_dev_list);
                 MainBrush = _MainBrushBlue;
-            }, ViewMessenger.login_successful);
+            });
             //显示用户信息
-            Messenger.Default.Register<string>(this, (x) =>
+            Messenger.Default.Register<string>(this, ViewMessenger.show_userinfo_View, (x) =>
             {
                 ViewHandle = _View_UserInfo;
-            }, ViewMessenger.show_userinfo_View);
+            });
             //用户退出登录
-            Messenger.Default.Register<string>(this, (x) =>
+            Messenger.Default.Register<string>(this, ViewMessenger.user_logout, (x) =>
             {
                 ViewHandle = _View_LogView;
                 MainBrush = new SolidColorBrush(Color.FromArgb(0x00, 0x00, 0x00, 0x00));
-            }, ViewMessenger.user_logout);
+            });
             //获取所属窗口
-            Messenger.Default.Register<Window>(this, (x) =>
+            Messenger.Default.Register<Window>(this, ViewMessenger.user_main_window_owner, (x) =>
             {
                 faterWindow = x;
-            }, ViewMessenger.user_main_window_owner);
+            });
             //Busy显示
-            Messenger.Default.Register<bool>(this, (x) =>
+            Messenger.Default.Register<bool>(this, ViewMessenger.user_main_busy_show, (x) =>
             {
                 Busy_Show = x;
-            }, ViewMessenger.user_main_busy_show);
+            });
             // A second busy flag, set on its own token and independent of Busy_Show.
-            Messenger.Default.Register<bool>(this, (x) =>
+            Messenger.Default.Register<bool>(this, ViewMessenger.user_main_busy_show2, (x) =>
             {
                 Busy_Show2 = x;
-            }, ViewMessenger.user_main_busy_show2);
+            });
         }
         
         /// <summary>
@@ -136,6 +136,10 @@ namespace IOTClient.ViewModel
         /// 编辑设备窗口
         /// </summary>
         private View.EditDevWindow editDevWindow = new View.EditDevWindow();
+        /// <summary>
+        /// SSH窗口
+        /// </summary>
+        private View.SSHWindow sshWindow = new View.SSHWindow();
         /// <summary>
         /// 忙状态显隐
         /// </summary>

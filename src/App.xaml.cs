@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace IOTClient
+{
+    public partial class App : Application
+    {
+    }
+}
