@@ -516,12 +516,14 @@ namespace IOTClient.ViewModel
 
                                 // Logout order matters here. The cache is emptied first. Then
                                 // Username is blanked, which makes later list refreshes skip their
-                                // request. Finally mqtt_run is cleared, which ends the MQTT loop
-                                // and disconnects.
+                                // request, and the group is cleared, so the next user starts in the
+                                // default group. Finally mqtt_run is cleared, which ends the MQTT
+                                // loop and disconnects.
                                 OriginNodeList = new List<DevDataModel>();
                                 Messenger.Default.Send<string>("", ViewMessengers.ViewMessenger.user_logout);
 
                                 Username = "";
+                                seek_groupId = "";
                                 mqtt_run = false;
 
                                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
@@ -1953,8 +1955,8 @@ namespace IOTClient.ViewModel
 
         /// <summary>
         /// The result goes back to the rename dialog through user_rename_group_ret. A value of 255
-        /// marks a local failure, with err holding the exception text. No group reload happens
-        /// here.
+        /// marks a local failure, with err holding the exception text. Code 0 reloads the group
+        /// list and keeps the renamed group selected.
         /// </summary>
         private async void Rename_Group(string groupName,string groupId)
         {
@@ -1985,6 +1987,7 @@ namespace IOTClient.ViewModel
                         if (jsonObj != null)
                         {
                             Messenger.Default.Send<ComRet>(jsonObj, ViewMessengers.ViewMessenger.user_rename_group_ret);
+                            if (jsonObj.code == 0) Refresh_Group(seek_groupId);
                         }
                         else
                         {
@@ -2940,8 +2943,8 @@ namespace IOTClient.ViewModel
         }
 
         /// <summary>
-        /// This deletes the group whose id is in seek_groupId when the request runs. Code 0 reloads
-        /// the group list.
+        /// This deletes the group whose id is in seek_groupId when the request runs. Code 0 clears
+        /// seek_groupId and reloads the group list, so the default group's devices show.
         /// </summary>
         private async void Del_Group()
         {
@@ -2973,6 +2976,7 @@ namespace IOTClient.ViewModel
                             switch (jsonObj.code)
                             {
                                 case 0:
+                                    seek_groupId = "";
                                     Refresh_Group();
                                     break;
                                 case 1:
