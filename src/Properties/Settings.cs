@@ -35,6 +35,21 @@ namespace IOTClient.Properties
             get { return (string)this["http_dev_model"]; }
         }
 
+        /// <summary>Account the SSH upgrade signs in to the device with.</summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("pi")]
+        public string sshUser
+        {
+            get { return (string)this["sshUser"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("<password>")]
+        public string sshPassword
+        {
+            get { return (string)this["sshPassword"]; }
+        }
+
         /// <summary>Machine the remembered password was saved on.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("")]

@@ -47,7 +47,7 @@ namespace IOTClient.UserControls
 
 
         }
-        ResourceDictionary myresourcedictionary = new ResourceDictionary();
+        ResourceDictionary myresourcedictionary = new ResourceDictionary() { Source = new Uri("/IOTClient;component/Langs/zh-cn.xaml", UriKind.RelativeOrAbsolute) };
         string lang_use_path = "/IOTClient;component/Langs/zh-cn.xaml";
         int language_use = 0;
        
@@ -244,7 +244,7 @@ namespace IOTClient.UserControls
 
 
                 //清除旧的,只留下当前的
-                for (int i = MergedList.Count() - 1; i > 0; i--)
+                for (int i = MergedList.Count() - 1; i >= 0; i--)
                 {
                     ResourceDictionary item = MergedList[i];
                     // Old "Langs" dictionaries are removed, and the one whose source equals the

@@ -205,7 +205,7 @@ namespace IOTClient.View
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
 
                 // remove all non active style sheets
-                for (int i = allStyles.Count() - 1; i > 0; i--)
+                for (int i = allStyles.Count() - 1; i >= 0; i--)
                 {
                     ResourceDictionary style = allStyles[i];
                     // Language dictionaries other than the requested one are removed from the

@@ -217,11 +217,9 @@ namespace IOTClient.View
                 {
                     Application.Current.Resources.MergedDictionaries.Add(res);
                 }
-                // The loop stops at index 1, so the first language dictionary is never removed.
-                // Example: switching from [zh-cn, en-us] to zh-cn removes en-us. Switching from
-                // [zh-cn] to en-us adds en-us and keeps both, and the later one wins for app-level
-                // lookups.
-                for (int i = userDictionary.Count() - 1; i > 0; i--)
+                // Every language dictionary but the new one is removed. Example: switching from
+                // [zh-cn] to en-us adds en-us and removes zh-cn.
+                for (int i = userDictionary.Count() - 1; i >= 0; i--)
                 {
                     var item = userDictionary[i];
                     if (item.Source.OriginalString != res.Source.OriginalString)

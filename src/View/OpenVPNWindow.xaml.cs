@@ -18,7 +18,7 @@ namespace IOTClient.View
     public partial class OpenVPNWindow : Window
     {
         System.Windows.Window showMainWindow;
-        ResourceDictionary myresourcedictionary = new ResourceDictionary();
+        ResourceDictionary myresourcedictionary = new ResourceDictionary() { Source = new Uri("/IOTClient;component/Langs/zh-cn.xaml", UriKind.RelativeOrAbsolute) };
         private string lang_use_path = "/IOTClient;component/Langs/zh-cn.xaml";
         int language_use = 0;
         public OpenVPNWindow()
@@ -44,7 +44,7 @@ namespace IOTClient.View
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             // Closing is always cancelled. The window is hidden only on Yes and stays visible on
-            // No. Before any language message, the title and text are null.
+            // No. Before any language message, the title and text are the Chinese ones.
             e.Cancel = true;
             string oss = myresourcedictionary["Lang_Tips"] as string;
             string msg = myresourcedictionary["Lang_OpenVPN_Exit"] as string;
@@ -93,6 +93,8 @@ namespace IOTClient.View
                 ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
                 (System.Windows.Forms.MethodInvoker)(() =>
                 {
+                    // A second result while the window is already open leaves it as it is.
+                    if (IsVisible) return;
                     Owner = showMainWindow;
                     this.ShowDialog();
                 }));
@@ -112,8 +114,8 @@ namespace IOTClient.View
         }
 
         /// <summary>
-        /// Same rules as the group rename window: only 0 and 1 are mapped, and the first language
-        /// dictionary in the merge is never removed.
+        /// Same rules as the group rename window: only 0 and 1 are mapped, and every other language
+        /// dictionary in the merge is removed.
         /// </summary>
         void Language_Change()
         {
@@ -140,7 +142,7 @@ namespace IOTClient.View
                 {
                     Application.Current.Resources.MergedDictionaries.Add(res);
                 }
-                for (int i = userDictionary.Count() - 1; i > 0; i--)
+                for (int i = userDictionary.Count() - 1; i >= 0; i--)
                 {
                     var item = userDictionary[i];
                     if (item.Source.OriginalString != res.Source.OriginalString)

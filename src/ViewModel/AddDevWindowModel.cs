@@ -332,9 +332,8 @@ namespace IOTClient.ViewModel
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                                     {
                                         var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
-                                        string tip = myresourcedictionary["Lang_Adding_device_Has_been_registered_by_other_users"] as string;
+                                        string tip = myresourcedictionary["Lang_Adding_device_Has_been_registered_by_this_account"] as string;
 
-                                        tip = "\r\n设备已被当前账号注册";
                                         tip = "SN:" + DevSN + tip;
                                         AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
@@ -346,7 +345,7 @@ namespace IOTClient.ViewModel
                                     {
                                         var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                                         string tip = myresourcedictionary["Lang_Adding_device_Has_been_registered_by_other_users"] as string;
-                                        tip = "\r\ncode:" + addCode;
+                                        tip += "\r\ncode:" + addCode;
                                         tip = "SN:" + DevSN + tip;
                                         AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
@@ -488,7 +487,7 @@ namespace IOTClient.ViewModel
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
 
                 // remove all non active style sheets
-                for (int i = allStyles.Count() - 1; i > 0; i--)
+                for (int i = allStyles.Count() - 1; i >= 0; i--)
                 {
                     ResourceDictionary style = allStyles[i];
                     if (style.Source.OriginalString != dict.Source.OriginalString)

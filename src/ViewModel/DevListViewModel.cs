@@ -834,7 +834,7 @@ namespace IOTClient.ViewModel
                 {
                     if (mqttClient.IsConnected)
                     {
-                        foreach (var item in mqtt_hbt_list)
+                        lock (mqtt_hbt_list) foreach (var item in mqtt_hbt_list)
                         {
                             // The heartbeat uses the same per-device down topic as the
                             // remote-enable request.
@@ -849,7 +849,7 @@ namespace IOTClient.ViewModel
                             myMqttSend.topic = tempTopic;
                             myMqttSend.send = Encoding.ASCII.GetBytes(messageBodyStr);
 
-                            mqttSend.Add(myMqttSend);
+                            lock (mqttSend) mqttSend.Add(myMqttSend);
                         }
                     }
                 }
@@ -941,7 +941,7 @@ namespace IOTClient.ViewModel
                     // GetHostAddresses, and the outer catch reports it.
                     IPAddress Dev_address = Dev_ipAddress[0];
                     IPEndPoint Dev_endPonit = new IPEndPoint(Dev_address, open_remote_port);
-                    TcpClient DEV_client = new TcpClient();
+                    using TcpClient DEV_client = new TcpClient();
                     try
                     {
                         // A refused or timed-out connect is expected here and just routes to the
@@ -969,7 +969,7 @@ namespace IOTClient.ViewModel
                         // Contains check keeps each serial number in it once.
                         if (!mqtt_hbt_list.Contains(open_remote_model.sn))
                         {
-                            mqtt_hbt_list.Add(open_remote_model.sn);
+                            lock (mqtt_hbt_list) mqtt_hbt_list.Add(open_remote_model.sn);
                         }
 
                     }//if
@@ -992,9 +992,9 @@ namespace IOTClient.ViewModel
                         // The receive list is cleared before the request is queued, not after.
                         // Otherwise a reply that arrives quickly could be wiped out and the wait
                         // above would run to its full limit.
-                        mqttRecv.Clear();
-                        mqttSend.Add(myMqttSend);
-                        mqttSubList.Add(tempTopic_up);
+                        lock (mqttRecv) mqttRecv.Clear();
+                        lock (mqttSend) mqttSend.Add(myMqttSend);
+                        lock (mqttSubList) mqttSubList.Add(tempTopic_up);
                         // This makes the MQTT loop subscribe to data/up. The request itself may
                         // already be published before that subscription is in place.
                         reSub = true;
@@ -1019,8 +1019,12 @@ namespace IOTClient.ViewModel
                                 NullValueHandling = NullValueHandling.Ignore,
                                 MissingMemberHandling = MissingMemberHandling.Ignore
                             };
-                            JObject json = (JObject)JsonConvert.DeserializeObject(Encoding.UTF8.GetString(mqttRecv[0]), jsonSettings);
-                            mqttRecv.Remove(mqttRecv[0]);
+                            JObject json;
+                            lock (mqttRecv)
+                            {
+                                json = (JObject)JsonConvert.DeserializeObject(Encoding.UTF8.GetString(mqttRecv[0]), jsonSettings);
+                                mqttRecv.Remove(mqttRecv[0]);
+                            }
                             // A reply counts only when its msgID equals the timestamp sent. A
                             // missing msgID, data or state field throws, and the outer catch
                             // reports it through show_err_dialog.
@@ -1032,7 +1036,7 @@ namespace IOTClient.ViewModel
                                 {
                                     if (!mqtt_hbt_list.Contains(open_remote_model.sn))
                                     {
-                                        mqtt_hbt_list.Add(open_remote_model.sn);
+                                        lock (mqtt_hbt_list) mqtt_hbt_list.Add(open_remote_model.sn);
                                     }
                                     System.Diagnostics.Process.Start("explorer.exe", @"http://" + open_remote_model.frpAddr + ":" + open_remote_port.ToString() + "/");
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
@@ -1099,7 +1103,7 @@ namespace IOTClient.ViewModel
                     IPAddress[] Dev_ipAddress = Dns.GetHostAddresses(open_remote_vpn_model.frpAddr);
                     IPAddress Dev_address = Dev_ipAddress[0];
                     IPEndPoint Dev_endPonit = new IPEndPoint(Dev_address, open_remote_vpn_port);
-                    TcpClient DEV_client = new TcpClient();
+                    using TcpClient DEV_client = new TcpClient();
                     try
                     {
                         DEV_client.Connect(Dev_endPonit);
@@ -1112,7 +1116,7 @@ namespace IOTClient.ViewModel
                     {
                         if (!mqtt_hbt_list.Contains(open_remote_vpn_model.sn))
                         {
-                            mqtt_hbt_list.Add(open_remote_vpn_model.sn);
+                            lock (mqtt_hbt_list) mqtt_hbt_list.Add(open_remote_vpn_model.sn);
                         }
                         Messenger.Default.Send<bool>(true, ViewMessengers.ViewMessenger.user_open_remote_ret);
 
@@ -1130,9 +1134,9 @@ namespace IOTClient.ViewModel
                         MyMqttSend myMqttSend = new MyMqttSend();
                         myMqttSend.topic = tempTopic;
                         myMqttSend.send = Encoding.ASCII.GetBytes(messageBodyStr);
-                        mqttRecv.Clear();
-                        mqttSend.Add(myMqttSend);
-                        mqttSubList.Add(tempTopic_up);
+                        lock (mqttRecv) mqttRecv.Clear();
+                        lock (mqttSend) mqttSend.Add(myMqttSend);
+                        lock (mqttSubList) mqttSubList.Add(tempTopic_up);
                         reSub = true;
                         while (mqttRecv.Count == 0 && enable_remote_result_count < enable_remote_result__max_count)
                         {
@@ -1146,8 +1150,12 @@ namespace IOTClient.ViewModel
                                 NullValueHandling = NullValueHandling.Ignore,
                                 MissingMemberHandling = MissingMemberHandling.Ignore
                             };
-                            JObject json = (JObject)JsonConvert.DeserializeObject(Encoding.UTF8.GetString(mqttRecv[0]));
-                            mqttRecv.Remove(mqttRecv[0]);
+                            JObject json;
+                            lock (mqttRecv)
+                            {
+                                json = (JObject)JsonConvert.DeserializeObject(Encoding.UTF8.GetString(mqttRecv[0]));
+                                mqttRecv.Remove(mqttRecv[0]);
+                            }
                             if (json["msgID"].ToString() == tempMsgId)
                             {
                                 // A vpnState of "0" means success, which is reported as true on
@@ -1157,7 +1165,7 @@ namespace IOTClient.ViewModel
                                 {
                                     if (!mqtt_hbt_list.Contains(open_remote_vpn_model.sn))
                                     {
-                                        mqtt_hbt_list.Add(open_remote_vpn_model.sn);
+                                        lock (mqtt_hbt_list) mqtt_hbt_list.Add(open_remote_vpn_model.sn);
                                     }
                                     Messenger.Default.Send<bool>(true, ViewMessengers.ViewMessenger.user_open_remote_ret);
                                 }
@@ -1191,7 +1199,7 @@ namespace IOTClient.ViewModel
             try
             {
                 string url = Properties.Settings.Default.serverPath + "/client/terminal/device/group/search/?";
-                string param = "user=" + _Username;
+                string param = "user=" + Uri.EscapeDataString(_Username);
                 using (HttpClient client = new HttpClient())
                 {
                     HttpResponseMessage res = await client.GetAsync(url + param);
@@ -1290,10 +1298,10 @@ namespace IOTClient.ViewModel
                 // While this is true, the CurrentShowControl setter does not send
                 // user_refresh_group. Without that guard, setting the selection below would
                 // request another group refresh, which would set the selection again. The flag is
-                // cleared only after the awaited dispatcher delegate has run.
+                // cleared after the awaited dispatcher delegate has run, or when the request fails.
                 refresh_group_process = true;
                 string url = Properties.Settings.Default.serverPath + "/client/terminal/device/group/search/?";
-                string param = "user=" + _Username;
+                string param = "user=" + Uri.EscapeDataString(_Username);
                 using (HttpClient client = new HttpClient())
                 {
                     HttpResponseMessage res = await client.GetAsync(url + param);
@@ -1385,6 +1393,7 @@ namespace IOTClient.ViewModel
             }
             catch (Exception ex)
             {
+                refresh_group_process = false;
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
                 Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
@@ -2238,7 +2247,7 @@ namespace IOTClient.ViewModel
                     }
 
                     string url = Properties.Settings.Default.serverPath + "/client/terminal/device/search/?";
-                    string param = "user=" + _Username;
+                    string param = "user=" + Uri.EscapeDataString(_Username);
                     // The model filter is always lowercased before sending.
                     if (seek_model.Length > 0)
                     {
@@ -2252,11 +2261,11 @@ namespace IOTClient.ViewModel
                     }
                     if (seek_name.Length > 0)
                     {
-                        param += "&sn=" + seek_name;
+                        param += "&sn=" + Uri.EscapeDataString(seek_name);
                     }
                     if (seek_remark.Length > 0)
                     {
-                        param += "&name=" + seek_remark;
+                        param += "&name=" + Uri.EscapeDataString(seek_remark);
                     }
                     // The online filter is sent only when exactly one of the two boxes is checked.
                     // With both or neither checked, no filter is sent and all devices are listed.
@@ -2435,7 +2444,7 @@ namespace IOTClient.ViewModel
                         }
 
                         string url = Properties.Settings.Default.serverPath + "/client/terminal/device/search/?";
-                        string param = "user=" + _Username;
+                        string param = "user=" + Uri.EscapeDataString(_Username);
                         if (seek_model.Length > 0)
                         {
                             param += "&model=" + seek_model.ToLower();
@@ -2451,11 +2460,11 @@ namespace IOTClient.ViewModel
                         // variant below sends its key as name.
                         if (SearchKeyDev.Length > 0)
                         {
-                            param += "&sn=" + SearchKeyDev;
+                            param += "&sn=" + Uri.EscapeDataString(SearchKeyDev);
                         }
                         if (seek_remark.Length > 0)
                         {
-                            param += "&name=" + seek_remark;
+                            param += "&name=" + Uri.EscapeDataString(seek_remark);
                         }
                         if (IsOnline && !IsOffline)
                         {
@@ -2625,7 +2634,7 @@ namespace IOTClient.ViewModel
                         }
 
                         string url = Properties.Settings.Default.serverPath + "/client/terminal/device/search/?";
-                        string param = "user=" + _Username;
+                        string param = "user=" + Uri.EscapeDataString(_Username);
                         if (seek_model.Length > 0)
                         {
                             param += "&model=" + seek_model.ToLower();
@@ -2639,7 +2648,7 @@ namespace IOTClient.ViewModel
 
                         if (SearchKeyName.Length > 0)
                         {
-                            param += "&name=" + SearchKeyName;
+                            param += "&name=" + Uri.EscapeDataString(SearchKeyName);
                         }
                         if (IsOnline && !IsOffline)
                         {
@@ -2808,7 +2817,7 @@ namespace IOTClient.ViewModel
                     }
 
                     string url = Properties.Settings.Default.serverPath + "/client/terminal/device/search/?";
-                    string param = "user=" + _Username;
+                    string param = "user=" + Uri.EscapeDataString(_Username);
                     if (seek_model.Length > 0)
                     {
                         param += "&model=" + seek_model.ToLower();
@@ -2821,7 +2830,7 @@ namespace IOTClient.ViewModel
                     }
                     if (seek_name.Length > 0)
                     {
-                        param += "&sn=" + seek_name;
+                        param += "&sn=" + Uri.EscapeDataString(seek_name);
                     }
                     using (HttpClient client = new HttpClient())
                     {
@@ -3485,7 +3494,7 @@ namespace IOTClient.ViewModel
                 {
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
                 }
-                for (int i = dictList.Count() - 1; i > 0; i--)
+                for (int i = dictList.Count() - 1; i >= 0; i--)
                 {
                     ResourceDictionary item = dictList[i];
                     if (item.Source.OriginalString != dict.Source.OriginalString)
@@ -3639,12 +3648,12 @@ namespace IOTClient.ViewModel
                         {
                             reConnect = true;
                         }
-                        mqttSend.Remove(mqttSend[0]);
+                        lock (mqttSend) mqttSend.Remove(mqttSend[0]);
                     }
                     // This keeps the receive list at about ten payloads by dropping the oldest one
                     // per pass once there are ten or more. The remote-enable code reads only index
                     // 0 right after clearing the list.
-                    if (mqttRecv.Count >= 10)
+                    lock (mqttRecv) if (mqttRecv.Count >= 10)
                     {
                         mqttRecv.Remove(mqttRecv[0]);
                     }
@@ -3654,7 +3663,7 @@ namespace IOTClient.ViewModel
                     if (reSub)
                     {
                         var topicFilters = new List<MqttTopicFilter>();
-                        foreach (var item in mqttSubList)
+                        lock (mqttSubList) foreach (var item in mqttSubList)
                         {
                             topicFilters.Add(new MqttTopicFilter { Topic = item });
                         }
@@ -3662,7 +3671,7 @@ namespace IOTClient.ViewModel
                         subOptions.TopicFilters = topicFilters;
                         try
                         {
-                            mqttClient.SubscribeAsync(subOptions, CancellationToken.None);
+                            mqttClient.SubscribeAsync(subOptions, CancellationToken.None).Wait();
                             reSub = false;
                         }
                         catch
@@ -3700,7 +3709,7 @@ namespace IOTClient.ViewModel
         /// </summary>
         private Task MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs arg)
         {
-            mqttRecv.Add(arg.ApplicationMessage.Payload.ToArray());
+            lock (mqttRecv) mqttRecv.Add(arg.ApplicationMessage.Payload.ToArray());
             return Task.CompletedTask;
         }
        

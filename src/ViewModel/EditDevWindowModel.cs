@@ -373,7 +373,7 @@ namespace IOTClient.ViewModel
                 {
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(ResourceDic);
                 }
-                for (int i = oldResourcePath.Count() - 1; i > 0; i--)
+                for (int i = oldResourcePath.Count() - 1; i >= 0; i--)
                 {
                     var res = oldResourcePath[i];
                     if (res.Source.OriginalString != ResourceDic.Source.OriginalString)

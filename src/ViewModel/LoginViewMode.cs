@@ -77,10 +77,9 @@ namespace IOTClient.ViewModel
             {
                 language_use = x;
                 Language_Change();
-                // The labels are reset to the mode-0 pair, whatever the current Vertify_Mode_Index
-                // is.
-                Other_Vertify_Lable = myresourcedictionary["Lang_Account_password_login"] as string;
-                Now_Vertify_Lable = myresourcedictionary["Lang_Verification_code_login"] as string;
+                // The labels are set again for the current Vertify_Mode_Index.
+                Other_Vertify_Lable = myresourcedictionary[Vertify_Mode_Index == 0 ? "Lang_Account_password_login" : "Lang_Verification_code_login"] as string;
+                Now_Vertify_Lable = myresourcedictionary[Vertify_Mode_Index == 0 ? "Lang_Verification_code_login" : Vertify_Mode_Index == 1 ? "Lang_Account_password_login" : "Lang_Login_reset_password"] as string;
             });
 
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<String>(this, ViewMessengers.ViewMessenger.user_req_vertify_code, (x) =>
@@ -270,7 +269,7 @@ namespace IOTClient.ViewModel
                     {
                         try
                         {
-                            string req_vertify_code_path = Properties.Settings.Default.serverPath + "/client/terminal/account/?user=" + Regex.Replace(User_Account_Code, @"\s", "");
+                            string req_vertify_code_path = Properties.Settings.Default.serverPath + "/client/terminal/account/?user=" + Uri.EscapeDataString(Regex.Replace(User_Account_Code, @"\s", ""));
                             // The empty check uses the space-stripped property, while the URL
                             // strips all whitespace. A tab-only account therefore passes this
                             // check but reaches the server empty.
@@ -436,9 +435,9 @@ namespace IOTClient.ViewModel
                         code_login = false;
                         return;
                     }
-                    // Account and code are stripped of all whitespace and placed as is in the
-                    // query string.
-                    string vertify_code_path = Properties.Settings.Default.serverPath + "/client/terminal/login/?user=" + Regex.Replace(User_Account_Code, @"\s", "") + "&vCode=" + Regex.Replace(Verification_Code, @"\s", "");
+                    // Account and code are stripped of all whitespace and escaped for the query
+                    // string.
+                    string vertify_code_path = Properties.Settings.Default.serverPath + "/client/terminal/login/?user=" + Uri.EscapeDataString(Regex.Replace(User_Account_Code, @"\s", "")) + "&vCode=" + Uri.EscapeDataString(Regex.Replace(Verification_Code, @"\s", ""));
                     string res = HttpHelpers.GetHttpResponse(vertify_code_path, 6000);
                     if (res != null)
                     {
@@ -1104,9 +1103,8 @@ namespace IOTClient.ViewModel
                     Application.Current.Resources.MergedDictionaries.Add(dict);
                 }
 
-                // The loop stops above 0, so the first language dictionary in the merged list is
-                // never removed. Every later one whose Source differs from the new one is removed.
-                for (int i = (dictList.Count() - 1); i > 0; i--)
+                // Every language dictionary whose Source differs from the new one is removed.
+                for (int i = (dictList.Count() - 1); i >= 0; i--)
                 {
                     var x = dictList[i];
                     if (x.Source.OriginalString != dict.Source.OriginalString)

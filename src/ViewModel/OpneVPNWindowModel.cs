@@ -370,9 +370,10 @@ namespace IOTClient.ViewModel
                         Busy_Show = false;
 
                         // A timeout or an explicit failure (2) ends the attempt without
-                        // connecting. The dialog is posted to the UI thread and the worker moves
+                        // connecting; only a success (1), even one in the last wait step,
+                        // connects. The dialog is posted to the UI thread and the worker moves
                         // on.
-                        if (max_wait_time <= 0 || open_remote_ret == 2)
+                        if (open_remote_ret != 1)
                         {
                             DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
                             new MethodInvoker(
@@ -816,7 +817,7 @@ namespace IOTClient.ViewModel
 
                 // Walks backwards so removals do not shift the indices still to be visited. It
                 // compares by Source string with the dictionary just built.
-                for (var i = langDictionaries.Count() - 1; i > 0; i--)
+                for (var i = langDictionaries.Count() - 1; i >= 0; i--)
                 {
                     var dic = langDictionaries[i];
                     if (dic.Source.OriginalString != rd.Source.OriginalString) //删除其余原配置文件

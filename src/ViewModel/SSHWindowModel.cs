@@ -56,8 +56,8 @@ namespace IOTClient.ViewModel
         /// Both clients are replaced in upgradeSSH with clients for IP_Text and Port_ before any
         /// connection is made.
         /// </summary>
-        ScpClient scpClient = new ScpClient("192.168.0.139", 22, "pi", "<password>");
-        SshClient sshClient = new SshClient("192.168.0.139", 22, "pi", "<password>");
+        ScpClient scpClient = new ScpClient("192.168.0.139", 22, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+        SshClient sshClient = new SshClient("192.168.0.139", 22, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
 
         /// <summary>
         /// Starts empty, so lookups here yield null until Language_Change has loaded a language
@@ -292,9 +292,9 @@ namespace IOTClient.ViewModel
 
         /// <summary>
         /// One full upgrade, in this order: clear old packages and target files, upload the three
-        /// zip resources, unzip them, copy the files into place, then mark the app executable. Exit
-        /// codes of the remote commands are not checked, so a failed rm, unzip or cp does not stop
-        /// the run. Only connection and transfer exceptions reach the catch blocks.
+        /// zip resources, unzip them, copy the files into place, then mark the app executable. A
+        /// failed rm does not stop the run; a failed unzip, cp or chmod throws in ExecuteChecked,
+        /// and the catch below reports it like a connection or transfer failure.
         /// </summary>
         private void upgradeSSH()
         {
@@ -303,8 +303,8 @@ namespace IOTClient.ViewModel
             if (!UploadFileFlag)
                 return;
             // Fresh clients for each run pick up the device chosen through user_ssh_single_dev.
-            scpClient = new ScpClient(IP_Text, Port_, "pi", "<password>");
-            sshClient = new SshClient(IP_Text, Port_, "pi", "<password>");
+            scpClient = new ScpClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+            sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
             try
             {
                 Stopwatch stopwatch = new Stopwatch();
@@ -323,7 +323,7 @@ namespace IOTClient.ViewModel
                 {
                     if (!sshClient.IsConnected)
                     {
-                        sshClient = new SshClient(IP_Text, Port_, "pi", "<password>");
+                        sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         sshClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
@@ -375,8 +375,8 @@ namespace IOTClient.ViewModel
 
                 // The whole web folder is cleared because the webserver package is copied back
                 // whole. The * glob skips hidden files, so those remain.
-                sshClient.CreateCommand("cd /home/pi/edge8000/web;rm -rf *").Execute();//删除websevice文件
-                sshClient.CreateCommand("cd /home/pi/edge8000/app;rm -rf zh_node.app").Execute();//删除capp文件
+                sshClient.CreateCommand("cd /home/pi/edge8000/web&&rm -rf *").Execute();//删除websevice文件
+                sshClient.CreateCommand("cd /home/pi/edge8000/app&&rm -rf zh_node.app").Execute();//删除capp文件
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 15;
@@ -388,7 +388,7 @@ namespace IOTClient.ViewModel
                 {
                     if (!scpClient.IsConnected)
                     {
-                        scpClient = new ScpClient(IP_Text, Port_, "pi", "<password>");
+                        scpClient = new ScpClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         scpClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
@@ -447,7 +447,7 @@ namespace IOTClient.ViewModel
                     // reconnects with a new client.
                     if (!sshClient.IsConnected)
                     {
-                        sshClient = new SshClient(IP_Text, Port_, "pi", "<password>");
+                        sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         sshClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
@@ -471,52 +471,52 @@ namespace IOTClient.ViewModel
                 }
 
                 // -o overwrites existing files without asking.
-                sshClient.CreateCommand("cd /home/pi/upgrade/;unzip -o node-red-replace.zip").Execute();//解压node-red压缩包
+                ExecuteChecked("cd /home/pi/upgrade/;unzip -o node-red-replace.zip");//解压node-red压缩包
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 10;
                 }));
-                sshClient.CreateCommand("cd /home/pi/upgrade/;unzip -o webserver-replace.zip").Execute();//解压webservices压缩包
+                ExecuteChecked("cd /home/pi/upgrade/;unzip -o webserver-replace.zip");//解压webservices压缩包
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
 
                 }));
-                sshClient.CreateCommand("cd /home/pi/upgrade/;unzip -o capp-replace.zip").Execute();//解压capp压缩包
+                ExecuteChecked("cd /home/pi/upgrade/;unzip -o capp-replace.zip");//解压capp压缩包
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 10;
                 }));
 
                 //合并node-red文件
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf  core          /usr/local/lib/node_modules/node-red/node_modules/@node-red/nodes").Execute();
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf  core          /usr/local/lib/node_modules/node-red/node_modules/@node-red/nodes");
                 // -a keeps modes and timestamps, -r copies directories and -f replaces existing
                 // targets. These copies run under sudo, like the removals of the same paths.
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf locales        /usr/local/lib/node_modules/node-red/node_modules/@node-red/nodes").Execute();
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf editor.json    /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-client/locales/zh-CN").Execute();
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf theme.js       /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-api/lib/editor").Execute();
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf settings.js    /home/pi/.node-red").Execute();
-                sshClient.CreateCommand("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf title.ico      /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-client/public/red/images").Execute();
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf locales        /usr/local/lib/node_modules/node-red/node_modules/@node-red/nodes");
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf editor.json    /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-client/locales/zh-CN");
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf theme.js       /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-api/lib/editor");
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf settings.js    /home/pi/.node-red");
+                ExecuteChecked("cd /home/pi/upgrade/node-red-replace/;sudo cp -arf title.ico      /usr/local/lib/node_modules/node-red/node_modules/@node-red/editor-client/public/red/images");
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 10;
                 }));
 
                 //合并webservice文件     覆盖
-                sshClient.CreateCommand("cd /home/pi/upgrade/webserver-replace/;cp -arf *  /home/pi/edge8000/web").Execute();
+                ExecuteChecked("cd /home/pi/upgrade/webserver-replace/;cp -arf *  /home/pi/edge8000/web");
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 10;
                 }));
 
                 //合并capp文件
-                sshClient.CreateCommand("cd /home/pi/upgrade/capp-replace/;cp -arf zh_node.app  /home/pi/edge8000/app").Execute();
+                ExecuteChecked("cd /home/pi/upgrade/capp-replace/;cp -arf zh_node.app  /home/pi/edge8000/app");
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     UpgradeValue += 10;
                 }));
                 // Runs after the copy because the copy replaced zh_node.app with the file unpacked
                 // from the zip.
-                sshClient.CreateCommand($"cd /home/pi/edge8000/app/;sudo chmod +x zh_node.app").Execute();//本质就是设置权限
+                ExecuteChecked($"cd /home/pi/edge8000/app/;sudo chmod +x zh_node.app");//本质就是设置权限
 
 
                 sshClient.Disconnect();
@@ -564,7 +564,26 @@ namespace IOTClient.ViewModel
                 Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
                 UpgradeValue = 0;
             }
+            finally
+            {
+                scpClient.Dispose();
+                sshClient.Dispose();
+            }
 
+        }
+
+        /// <summary>
+        /// Runs one remote command and throws when it exits non-zero, so that a failed unzip or
+        /// copy is not reported as a completed upgrade.
+        /// </summary>
+        private void ExecuteChecked(string commandText)
+        {
+            SshCommand command = sshClient.CreateCommand(commandText);
+            command.Execute();
+            if (command.ExitStatus != 0)
+            {
+                throw new Exception(commandText + " : " + command.Error);
+            }
         }
         #endregion
 
@@ -605,7 +624,7 @@ namespace IOTClient.ViewModel
                     Application.Current.Resources.MergedDictionaries.Add(dict);
                 }
 
-                for (int i = existingResourceDictionaries.Count() - 1; i > 0; i--)
+                for (int i = existingResourceDictionaries.Count() - 1; i >= 0; i--)
                 {
                     ResourceDictionary resourceDictionaryToRemove = existingResourceDictionaries[i];
                     if (resourceDictionaryToRemove.Source.OriginalString != dict.Source.OriginalString)
