@@ -76,7 +76,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
         private void web_Btn_Click(object sender, RoutedEventArgs e)
@@ -91,7 +91,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -108,7 +108,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -124,7 +124,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "SSH_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "SSH_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -138,7 +138,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "AduCheckBox_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "AduCheckBox_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -174,7 +174,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "user_share_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "user_share_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
         private void user_reshare_Btn_Click(object sender, RoutedEventArgs e)
@@ -189,7 +189,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "user_share_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "user_share_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -276,7 +276,7 @@ namespace IOTClient.UserControls
             }
             catch (Exception ex)
             {
-                AduMessageBox.Show(ex.Message.ToString(), "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                AduMessageBox.Show(ex.Message, "NodeRED_Btn_Click", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
     }

@@ -270,7 +270,7 @@ namespace IOTClient.UserControls
                     string key = myresourcedictionary["Lang_Tips"] as string;
                     
 
-                    AduMessageBox.Show(errr.Message.ToString(), key, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    AduMessageBox.Show(errr.Message, key, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                 }));
             }

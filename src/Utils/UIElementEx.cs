@@ -17,7 +17,7 @@ namespace IOTClient.Utils
 			double rounded;
 			if (!DoubleUtil.AreClose(dpiScale, 1))
 			{
-				rounded = Math.Round((double)(value * dpiScale)) / dpiScale;
+				rounded = Math.Round(value * dpiScale) / dpiScale;
 				// Keeps the unrounded value when the result is NaN, infinite or near MaxValue. For
 				// example, a dpiScale of 0 gives 0/0 = NaN.
 				if ((DoubleUtil.IsNaN(rounded) || double.IsInfinity(rounded)) || DoubleUtil.AreClose(rounded, double.MaxValue))

@@ -120,7 +120,7 @@ namespace IOTClient.View
                     }
                     catch (Exception ex)
                     {
-                        TipContent.Text = ex.Message.ToString();
+                        TipContent.Text = ex.Message;
                         this.tipImgOk.Width = 0;
                         this.tipImgErr.Width = 24;
                         this.DrawerHost.IsTopDrawerOpen = true;
@@ -225,7 +225,7 @@ namespace IOTClient.View
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     string caption = "openvpn";
-                    Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), caption, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, this);
+                    Controls.Metro.AduMessageBox.Show(ex.Message, caption, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, this);
                 }));
             }
         }

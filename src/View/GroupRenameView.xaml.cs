@@ -129,7 +129,7 @@ namespace IOTClient.View
                     {
                         // A null reply or any exception in the handler is reported through the
                         // same error tip.
-                        this.TipContent.Text = ex.Message.ToString();
+                        this.TipContent.Text = ex.Message;
                         this.tipImgOk.Width = 0;
                         this.tipImgErr.Width = 24;
                         this.DrawerHost.IsTopDrawerOpen = true;
@@ -239,7 +239,7 @@ namespace IOTClient.View
                 (System.Windows.Forms.MethodInvoker)(() =>
                 {
                     var err = "openvpn";
-                    AduMessageBox.Show(ex.Message.ToString(), err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
+                    AduMessageBox.Show(ex.Message, err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
                 }));
             }
         }

@@ -69,7 +69,7 @@ namespace IOTClient.View {
                 }
 
             } catch (Exception err) {
-                Messenger.Default.Send(err.Message.ToString(), ViewMessenger.show_err_dialog);
+                Messenger.Default.Send(err.Message, ViewMessenger.show_err_dialog);
             }
         }
 

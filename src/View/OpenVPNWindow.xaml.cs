@@ -160,7 +160,7 @@ namespace IOTClient.View
                 (System.Windows.Forms.MethodInvoker)(() =>
                 {
                     var err = "openvpn";
-                    AduMessageBox.Show(ex.Message.ToString(), err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
+                    AduMessageBox.Show(ex.Message, err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
                 }));
             }
         }

@@ -52,7 +52,7 @@ namespace IOTClient.View {
                 // empty. The window stays open after sending.
                 Messenger.Default.Send(Username.Text, ViewMessenger.user_share_user_ret);
             } catch (Exception err) {
-                Messenger.Default.Send(err.Message.ToString(), ViewMessenger.show_err_dialog);
+                Messenger.Default.Send(err.Message, ViewMessenger.show_err_dialog);
             }
         }
 

@@ -51,7 +51,7 @@ namespace IOTClient.View {
                 // read here. The window stays open after sending.
                 Messenger.Default.Send(Username.Text, ViewMessenger.user_share_user_single_ret);
             } catch (Exception err) {
-                Messenger.Default.Send(err.Message.ToString(), ViewMessenger.show_err_dialog);
+                Messenger.Default.Send(err.Message, ViewMessenger.show_err_dialog);
             }
         }
 

@@ -368,7 +368,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     var espStr = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(e.Message.ToString(), espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(e.Message, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
             }
         }
@@ -505,7 +505,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     string caption = "2313131";
-                    AduMessageBox.Show(ex.Message.ToString(), caption, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(ex.Message, caption, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
             }
         }

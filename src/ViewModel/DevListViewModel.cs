@@ -492,7 +492,7 @@ namespace IOTClient.ViewModel
             catch (Exception ex)
             {
                 string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
             }
         }
 
@@ -547,7 +547,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));                
             }
         }
@@ -623,7 +623,7 @@ namespace IOTClient.ViewModel
                             DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                             {
                                 string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                                AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                             }));
                         }
                     }));
@@ -637,7 +637,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
             }
         }
@@ -768,7 +768,7 @@ namespace IOTClient.ViewModel
                             DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                             {
                                 string MessageStr = myresourcedictionary["Lang_Failed_to_delete_multiple_devices"] as string;
-                                AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                             }));
                         }
                     }));
@@ -781,7 +781,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string MessageStr = myresourcedictionary["Lang_Failed_to_delete_multiple_devices"] as string;
-                    AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
                 
             }
@@ -839,7 +839,7 @@ namespace IOTClient.ViewModel
                             // The heartbeat uses the same per-device down topic as the
                             // remote-enable request.
                             var tempTopic = "client/device/eg8000/" + item + "/data/down";
-                            var tempMsgId = GetTimeStamp().ToString();
+                            var tempMsgId = GetTimeStamp();
                             // Field names are part of the device protocol. Requests carry the ID
                             // as mesID, while the reply checks below read msgID. Keep both
                             // spellings as they are.
@@ -981,7 +981,7 @@ namespace IOTClient.ViewModel
                         // data/up, which is added to the subscription list below.
                         var tempTopic = "client/device/eg8000/" + open_remote_model.sn + "/data/down";
                         var tempTopic_up = "client/device/eg8000/" + open_remote_model.sn + "/data/up";
-                        var tempMsgId = GetTimeStamp().ToString();
+                        var tempMsgId = GetTimeStamp();
                         var messageBody = new { msgType = "devRemoteCtl", mesID = tempMsgId, data = new { nodeRedCtl = 1 } };
                         var messageBodyStr = JsonConvert.SerializeObject(messageBody);
                         enable_remote_result_count = 0;
@@ -1082,7 +1082,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -1126,7 +1126,7 @@ namespace IOTClient.ViewModel
                         Messenger.Default.Send<bool>(true, ViewMessengers.ViewMessenger.user_main_busy_show);
                         var tempTopic = "client/device/eg8000/" + open_remote_vpn_model.sn + "/data/down";
                         var tempTopic_up = "client/device/eg8000/" + open_remote_vpn_model.sn + "/data/up";
-                        var tempMsgId = GetTimeStamp().ToString();
+                        var tempMsgId = GetTimeStamp();
                         var messageBody = new { msgType = "devRemoteCtl", mesID = tempMsgId, data = new { nodeRedCtl = 1 } };
                         var messageBodyStr = JsonConvert.SerializeObject(messageBody);
                         enable_remote_result_count = 0;
@@ -1190,7 +1190,7 @@ namespace IOTClient.ViewModel
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_open_remote_ret);
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
         
@@ -1287,7 +1287,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -1396,7 +1396,7 @@ namespace IOTClient.ViewModel
                 refresh_group_process = false;
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -1458,7 +1458,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 AddGroupRet ret = new AddGroupRet();
-                ret.groupId = ex.Message.ToString();
+                ret.groupId = ex.Message;
                 ret.code = 255;
                 Messenger.Default.Send<AddGroupRet>(ret, ViewMessengers.ViewMessenger.user_add_group_ret);
             }
@@ -1530,7 +1530,7 @@ namespace IOTClient.ViewModel
             }
             catch (Exception ex)
             {
-                Messenger.Default.Send<string>("Mov_Dev_Group:" + ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>("Mov_Dev_Group:" + ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
             }
         }
@@ -1637,7 +1637,7 @@ namespace IOTClient.ViewModel
             }
             catch (Exception ex)
             {
-                Messenger.Default.Send<string>("Share_Dev_To_Single_User:" + ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>("Share_Dev_To_Single_User:" + ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
             }
         }
@@ -1734,7 +1734,7 @@ namespace IOTClient.ViewModel
             catch (Exception ex)
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
-                Messenger.Default.Send<string>("Un_Share_Dev_To_Single_User:"+ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>("Un_Share_Dev_To_Single_User:"+ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -1852,7 +1852,7 @@ namespace IOTClient.ViewModel
             {
                
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
-                Messenger.Default.Send<string>("Share_Dev_To_User:" + ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>("Share_Dev_To_User:" + ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -1958,7 +1958,7 @@ namespace IOTClient.ViewModel
             catch (Exception ex)
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
-                Messenger.Default.Send<string>("UnShare_Dev_To_User:"+ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>("UnShare_Dev_To_User:"+ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -2017,7 +2017,7 @@ namespace IOTClient.ViewModel
             catch (Exception ex)
             {
                 ComRet ret = new ComRet();
-                ret.err = ex.Message.ToString();
+                ret.err = ex.Message;
                 ret.code = 255;
                 Messenger.Default.Send<ComRet>(ret, ViewMessengers.ViewMessenger.user_rename_group_ret);
             }
@@ -2271,11 +2271,11 @@ namespace IOTClient.ViewModel
                     // With both or neither checked, no filter is sent and all devices are listed.
                     if (IsOnline && !IsOffline)
                     {
-                        param += "&online=" + 1.ToString();
+                        param += "&online=1";
                     }
                     else if (!IsOnline && IsOffline)
                     {
-                        param += "&online=" + 0.ToString();
+                        param += "&online=0";
                     }
                     using (HttpClient client = new HttpClient())
                     {
@@ -2380,7 +2380,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -2468,11 +2468,11 @@ namespace IOTClient.ViewModel
                         }
                         if (IsOnline && !IsOffline)
                         {
-                            param += "&online=" + 1.ToString();
+                            param += "&online=1";
                         }
                         else if (!IsOnline && IsOffline)
                         {
-                            param += "&online=" + 0.ToString();
+                            param += "&online=0";
                         }
                         using (HttpClient client = new HttpClient())
                         {
@@ -2574,7 +2574,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -2652,11 +2652,11 @@ namespace IOTClient.ViewModel
                         }
                         if (IsOnline && !IsOffline)
                         {
-                            param += "&online=" + 1.ToString();
+                            param += "&online=1";
                         }
                         else if (!IsOnline && IsOffline)
                         {
-                            param += "&online=" + 0.ToString();
+                            param += "&online=0";
                         }
                         using (HttpClient client = new HttpClient())
                         {
@@ -2755,7 +2755,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -2917,7 +2917,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -3019,7 +3019,7 @@ namespace IOTClient.ViewModel
             {
                 Messenger.Default.Send<bool>(false, ViewMessengers.ViewMessenger.user_main_busy_show);
                 Reset_ALL_Cmd();
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 
@@ -3334,7 +3334,7 @@ namespace IOTClient.ViewModel
             catch (Exception ex)
             {
                 string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
             }
         }
 
@@ -3515,7 +3515,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string MessageStr = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(ex.Message.ToString(), MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    AduMessageBox.Show(ex.Message, MessageStr, MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
             }
         }
@@ -3693,7 +3693,7 @@ namespace IOTClient.ViewModel
             }//try
             catch (Exception ex)
             {
-                Messenger.Default.Send<string>(ex.Message.ToString(), ViewMessengers.ViewMessenger.show_err_dialog);
+                Messenger.Default.Send<string>(ex.Message, ViewMessengers.ViewMessenger.show_err_dialog);
             }
         }
 

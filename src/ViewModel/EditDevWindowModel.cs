@@ -280,7 +280,7 @@ namespace IOTClient.ViewModel
                 ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string title = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(e.Message.ToString(), title, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    AduMessageBox.Show(e.Message, title, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                 }));
 
 
@@ -393,7 +393,7 @@ namespace IOTClient.ViewModel
                 ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(delegate
                 {
                     string title = "edit";
-                    AduMessageBox.Show(e.Message.ToString(), title, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    AduMessageBox.Show(e.Message, title, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                 }));
             }
 

@@ -375,7 +375,7 @@ namespace IOTClient.ViewModel
                                 String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
                                 // The owner window comes from user_main_window_owner and may still
                                 // be null at this point.
-                                Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                                Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                                 return;
                             }));
                         }
@@ -392,7 +392,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                 {
                     String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                    Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     return;
                 }));
             }
@@ -503,7 +503,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                 {
                     String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                    Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     return;
                 }));
             }
@@ -563,7 +563,7 @@ namespace IOTClient.ViewModel
                             DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                             {
                                 String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                                Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                                Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                                 return;
                             }));
                         }
@@ -701,7 +701,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                 {
                     String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                    Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     return;
                 }));
             }
@@ -851,7 +851,7 @@ namespace IOTClient.ViewModel
                             DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                             {
                                 String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                                Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                                Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                                 return;
                             }));
                         }
@@ -864,7 +864,7 @@ namespace IOTClient.ViewModel
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                 {
                     String tipsTitle = myresourcedictionary["Lang_Tips"] as string;
-                    Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     return;
                 }));
             }
@@ -1124,7 +1124,7 @@ namespace IOTClient.ViewModel
                     // This title is a literal string because the language dictionary may be what
                     // failed to load.
                     String tipsTitle = "openvpn";
-                    Controls.Metro.AduMessageBox.Show(xe.Message.ToString(), tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                    Controls.Metro.AduMessageBox.Show(xe.Message, tipsTitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     return;
                 }));
             }

@@ -268,7 +268,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
                         }));
             }
         }
@@ -408,7 +408,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                         }));
             }
         }
@@ -442,7 +442,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                         }));
             }
         }
@@ -577,7 +577,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
                         }));
             }
         }
@@ -670,7 +670,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
                         }));
             }
         }
@@ -736,7 +736,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = myresourcedictionary["Lang_Tips"] as string;
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
                         }));
             }
         }
@@ -839,7 +839,7 @@ namespace IOTClient.ViewModel
                         {
                             string dialog_text = "openvpn";
 
-                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message.ToString(), dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
+                            IOTClient.Controls.Metro.AduMessageBox.Show(ex.Message, dialog_text, MessageBoxButton.OK, MessageBoxImage.Warning, mainWindow);
                         }));
             }
         }

@@ -336,7 +336,7 @@ namespace IOTClient.ViewModel
                     UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                     {
                         string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message.ToString(), captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
                     }));
@@ -403,7 +403,7 @@ namespace IOTClient.ViewModel
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
                         string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message.ToString(), captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                     UploadFileFlag = false;
                     Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -462,7 +462,7 @@ namespace IOTClient.ViewModel
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
                         string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message.ToString(), captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                     UploadFileFlag = false;
                     Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -516,7 +516,7 @@ namespace IOTClient.ViewModel
                 }));
                 // Runs after the copy because the copy replaced zh_node.app with the file unpacked
                 // from the zip.
-                ExecuteChecked($"cd /home/pi/edge8000/app/;sudo chmod +x zh_node.app");//本质就是设置权限
+                ExecuteChecked("cd /home/pi/edge8000/app/;sudo chmod +x zh_node.app");//本质就是设置权限
 
 
                 sshClient.Disconnect();
@@ -558,7 +558,7 @@ namespace IOTClient.ViewModel
                     UpgradeProcess = Visibility.Hidden;
                     Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
                     string captitle = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(ex.Message.ToString(), captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                    AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
                 }));
                 UploadFileFlag = false;
                 Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -649,7 +649,7 @@ namespace IOTClient.ViewModel
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
                     string captitle = "ssh";
-                    AduMessageBox.Show(ex.Message.ToString(), captitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }));
             }
         }
