@@ -260,17 +260,17 @@ namespace IOTClient.UserControls
                 myresourcedictionary = new ResourceDictionary() { Source = new Uri(lang_use_path, UriKind.RelativeOrAbsolute) };
 
             }
-            catch (Exception errr)
+            catch (Exception ex)
             {
               
                 IOTClient.DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Windows.Forms.MethodInvoker(() =>
                 {
 
                     // Error title text comes from the Lang_Tips resource.
-                    string key = myresourcedictionary["Lang_Tips"] as string;
+                    string caption = myresourcedictionary["Lang_Tips"] as string;
                     
 
-                    AduMessageBox.Show(errr.Message, key, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                 }));
             }

@@ -74,7 +74,7 @@ namespace IOTClient.View
                 {
                     try
                     {
-                        string ret = "";
+                        string tip = "";
                         // Busy is cleared for every reply code. This is the only place the busy
                         // state set in confirm_Click is turned off.
                         isBusy.IsBusy = false;
@@ -83,34 +83,34 @@ namespace IOTClient.View
                         switch (x.code)
                         {
                             case 0://OK
-                                ret = myresourcedictionary["Lang_Add_Group_Name_Code_0"] as string;
-                                TipContent.Text = ret;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_0"] as string;
+                                TipContent.Text = tip;
                                 this.tipImgOk.Width = 24;
                                 this.tipImgErr.Width = 0;
                                 break;
                             case 1://重复
-                                ret = myresourcedictionary["Lang_Add_Group_Name_Code_1"] as string;
-                                TipContent.Text = ret;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_1"] as string;
+                                TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 break;
                             case 2://非法
-                                ret = myresourcedictionary["Lang_Add_Group_Name_Code_2"] as string;
-                                TipContent.Text = ret;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_2"] as string;
+                                TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 break;
                             case 255://未知错误
-                                ret = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
-                                TipContent.Text = ret;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
+                                TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 break;
                             // Codes other than 0, 1, 2 and 255 use the same text as 255, with the
                             // reply's groupId appended.
                             default:
-                                ret = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
-                                TipContent.Text = ret + x.groupId;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
+                                TipContent.Text = tip + x.groupId;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 break;
@@ -152,8 +152,8 @@ namespace IOTClient.View
             this.DrawerHost.IsBottomDrawerOpen = true;
             if (this.groupName.Text.Length > 0)
             {
-                var tt = myresourcedictionary["Lang_Confirm_Group_Name"] as string;
-                TipContent1.Text = tt + this.groupName.Text + " ?";
+                var tip = myresourcedictionary["Lang_Confirm_Group_Name"] as string;
+                TipContent1.Text = tip + this.groupName.Text + " ?";
                 // These values restore the size and margin that the empty-name branch zeroed.
                 this.confirm.MaxWidth = 70;
                 this.confirm.Width = 70;
@@ -162,8 +162,8 @@ namespace IOTClient.View
             }
             else
             {
-                var tt = myresourcedictionary["Lang_NULL_Group_Name"] as string;
-                TipContent1.Text = tt;
+                var tip = myresourcedictionary["Lang_NULL_Group_Name"] as string;
+                TipContent1.Text = tip;
                 // Zero width, max width and margin keep the remaining Cancel button centred.
                 this.confirm.MaxWidth = 0;
                 this.confirm.Width = 0;

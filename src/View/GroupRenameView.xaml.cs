@@ -80,14 +80,14 @@ namespace IOTClient.View
                         // The busy indicator is cleared before the code is examined, whatever the
                         // outcome.
                         this.isBusy.IsBusy = false;
-                        string oss = "";
+                        string tip = "";
                         switch (x.code)
                         {
                             // Success hides the window without opening the top drawer, so the tip
                             // text set here is not shown.
                             case 0:
-                                oss = myresourcedictionary["Lang_Add_Group_Name_Code_0"] as string;
-                                this.TipContent.Text = oss;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_0"] as string;
+                                this.TipContent.Text = tip;
                                 this.tipImgOk.Width = 24;
                                 this.tipImgErr.Width = 0;
                                 this.Hide();
@@ -95,29 +95,29 @@ namespace IOTClient.View
                             // Reply codes and resource keys differ: code 1 uses Code_4, code 2
                             // uses Code_2, and code 255 uses Code_3.
                             case 1:
-                                oss = myresourcedictionary["Lang_Add_Group_Name_Code_4"] as string;
-                                this.TipContent.Text = oss;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_4"] as string;
+                                this.TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 this.DrawerHost.IsTopDrawerOpen = true;
                                 break;
                             case 2:
-                                oss = myresourcedictionary["Lang_Add_Group_Name_Code_2"] as string;
-                                this.TipContent.Text = oss;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_2"] as string;
+                                this.TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 this.DrawerHost.IsTopDrawerOpen = true;
                                 break;
                             case 255:
-                                oss = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
-                                this.TipContent.Text = oss;
+                                tip = myresourcedictionary["Lang_Add_Group_Name_Code_3"] as string;
+                                this.TipContent.Text = tip;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 this.DrawerHost.IsTopDrawerOpen = true;
                                 break;
                             default:
-                                // oss is still empty here, so only the server's err text is shown.
-                                this.TipContent.Text = oss + x.err;
+                                // tip is still empty here, so only the server's err text is shown.
+                                this.TipContent.Text = tip + x.err;
                                 this.tipImgOk.Width = 0;
                                 this.tipImgErr.Width = 24;
                                 this.DrawerHost.IsTopDrawerOpen = true;
@@ -155,12 +155,12 @@ namespace IOTClient.View
             // The confirmation drawer always opens. The checks below only decide whether the
             // confirm button is usable.
             this.DrawerHost.IsBottomDrawerOpen = true;
-            string val = "";
+            string tip = "";
             // 先判断填入的的组名是否合法
             if (!(this.groupName.Text.Length > 0))
             {
-                val = myresourcedictionary["Lang_Rename_Group_Name_Null"] as string;
-                this.TipContent1.Text = val;
+                tip = myresourcedictionary["Lang_Rename_Group_Name_Null"] as string;
+                this.TipContent1.Text = tip;
                 // Width, MaxWidth and margin are zeroed along with the collapse, which matches the
                 // initial XAML state. The valid branch restores 70, 70 and 5,0,5,0.
                 this.confirm.MaxWidth = 0;//默认隐藏
@@ -171,8 +171,8 @@ namespace IOTClient.View
             }
             else if (!(groupId.Length > 0))
             {
-                val = myresourcedictionary["Lang_Rename_Default_Group"] as string;
-                this.TipContent1.Text = val;
+                tip = myresourcedictionary["Lang_Rename_Default_Group"] as string;
+                this.TipContent1.Text = tip;
                 this.confirm.MaxWidth = 0;//默认隐藏
                 this.confirm.Width = 0;
                 this.confirm.Margin = new Thickness(0, 0, 0, 0);
@@ -180,9 +180,9 @@ namespace IOTClient.View
             }
             else
             {
-                val = myresourcedictionary["Lang_Confirm_Group_Name"] as string;
+                tip = myresourcedictionary["Lang_Confirm_Group_Name"] as string;
                 // Example: the confirm text plus "Lab" gives "<Lang_Confirm_Group_Name>Lab ?".
-                this.TipContent1.Text = val + this.groupName.Text + " ?";
+                this.TipContent1.Text = tip + this.groupName.Text + " ?";
                 this.confirm.MaxWidth = 70;
                 this.confirm.Width = 70;
                 this.confirm.Margin = new Thickness(5, 0, 5, 0);
@@ -238,8 +238,8 @@ namespace IOTClient.View
                 ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
                 (System.Windows.Forms.MethodInvoker)(() =>
                 {
-                    var err = "openvpn";
-                    AduMessageBox.Show(ex.Message, err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
+                    var caption = "openvpn";
+                    AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Warning, this);
                 }));
             }
         }

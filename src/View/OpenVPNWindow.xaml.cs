@@ -46,9 +46,9 @@ namespace IOTClient.View
             // Closing is always cancelled. The window is hidden only on Yes and stays visible on
             // No. Before any language message, the title and text are the Chinese ones.
             e.Cancel = true;
-            string oss = myresourcedictionary["Lang_Tips"] as string;
+            string caption = myresourcedictionary["Lang_Tips"] as string;
             string msg = myresourcedictionary["Lang_OpenVPN_Exit"] as string;
-            MessageBoxResult ret = AduMessageBox.Show(msg, oss, MessageBoxButton.YesNo, MessageBoxImage.Warning, this);
+            MessageBoxResult ret = AduMessageBox.Show(msg, caption, MessageBoxButton.YesNo, MessageBoxImage.Warning, this);
             if (ret == MessageBoxResult.Yes)
             {
                 // The stop request is sent before hiding, so the session end is requested even
@@ -159,8 +159,8 @@ namespace IOTClient.View
                 ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
                 (System.Windows.Forms.MethodInvoker)(() =>
                 {
-                    var err = "openvpn";
-                    AduMessageBox.Show(ex.Message, err, MessageBoxButton.OK, MessageBoxImage.Warning, this);
+                    var caption = "openvpn";
+                    AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Warning, this);
                 }));
             }
         }

@@ -2312,10 +2312,10 @@ namespace IOTClient.ViewModel
                                                     // This is ceiling division. For example, 101 devices
                                                     // at 50 per page gives 101/50 = 2 with remainder 1,
                                                     // so 3 pages.
-                                                    var page1 = retTotal / Seek_num;
+                                                    var pageCount = retTotal / Seek_num;
                                                     if (retTotal % Seek_num != 0)
-                                                        page1++;
-                                                    Seek_ret_total_page = page1.ToString();
+                                                        pageCount++;
+                                                    Seek_ret_total_page = pageCount.ToString();
                                                     Seek_ret_total_num = retTotal.ToString();
                                                     // When total is positive but this page is empty (for
                                                     // example "next" from the last page), neither
@@ -2502,10 +2502,10 @@ namespace IOTClient.ViewModel
                                                     if (jsonObj.total > 0)
                                                     {
                                                         var retTotal = jsonObj.total;
-                                                        var page1 = retTotal / Seek_num;
+                                                        var pageCount = retTotal / Seek_num;
                                                         if (retTotal % Seek_num != 0)
-                                                            page1++;
-                                                        Seek_ret_total_page = page1.ToString();
+                                                            pageCount++;
+                                                        Seek_ret_total_page = pageCount.ToString();
                                                         Seek_ret_total_num = retTotal.ToString();
                                                         if (jsonObj.num > 0)
                                                         {
@@ -2686,10 +2686,10 @@ namespace IOTClient.ViewModel
                                                     if (jsonObj.total > 0)
                                                     {
                                                         var retTotal = jsonObj.total;
-                                                        var page1 = retTotal / Seek_num;
+                                                        var pageCount = retTotal / Seek_num;
                                                         if (retTotal % Seek_num != 0)
-                                                            page1++;
-                                                        Seek_ret_total_page = page1.ToString();
+                                                            pageCount++;
+                                                        Seek_ret_total_page = pageCount.ToString();
                                                         Seek_ret_total_num = retTotal.ToString();
                                                         if (jsonObj.num > 0)
                                                         {
@@ -2858,10 +2858,10 @@ namespace IOTClient.ViewModel
                                             if (jsonObj.total > 0)
                                             {
                                                 var retTotal = jsonObj.total;
-                                                var page1 = retTotal / Seek_num;
+                                                var pageCount = retTotal / Seek_num;
                                                 if (retTotal % Seek_num != 0)
-                                                    page1++;
-                                                Seek_ret_total_page = page1.ToString();
+                                                    pageCount++;
+                                                Seek_ret_total_page = pageCount.ToString();
                                                 Seek_ret_total_num = retTotal.ToString();
                                                 if (jsonObj.num > 0)
                                                 {

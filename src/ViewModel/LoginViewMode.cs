@@ -296,7 +296,7 @@ namespace IOTClient.ViewModel
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_Req_OK"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
@@ -304,48 +304,48 @@ namespace IOTClient.ViewModel
 
                                     };
 
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 }
                                 else if (obj["code"].ToString() == "1")
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_Req_NO_1"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
                                 }
                                 else if (obj["code"].ToString() == "2")
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_Req_NO_2"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
                                 }
                                 else
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_Req_NO_1"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
                                 }
                             }
@@ -353,14 +353,14 @@ namespace IOTClient.ViewModel
                             {
                                 string tipsTitle = myresourcedictionary["Lang_Code_Req_NO_1"] as string;
                                 string tipsContent = DateTime.Now.ToString();
-                                Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                 {
                                     Title = tipsTitle,
                                     Content = tipsContent,
                                     NotifiactionType = EnumPromptType.Error
 
                                 };
-                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
                             }
                         }
@@ -451,7 +451,7 @@ namespace IOTClient.ViewModel
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_OK"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent,
@@ -459,7 +459,7 @@ namespace IOTClient.ViewModel
 
                             };
 
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
 
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(User_Account_Code, ViewMessengers.ViewMessenger.login_successful);
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
@@ -468,28 +468,28 @@ namespace IOTClient.ViewModel
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_NO_3"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent,
                                 NotifiactionType = EnumPromptType.Error
 
                             };
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                         }
                     }
                     else
                     {
                         string tipsTitle = myresourcedictionary["Lang_Code_V_OK_2"] as string;
                         string tipsContent = DateTime.Now.ToString();
-                        Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                        Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                         {
                             Title = tipsTitle,
                             Content = tipsContent,
                             NotifiactionType = EnumPromptType.Error
 
                         };
-                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                     }
                     // This is cleared only after the request returns. A click made during the
                     // request sets the flag again, and this line absorbs it, so no second login
@@ -598,14 +598,14 @@ namespace IOTClient.ViewModel
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_OK"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent,
                                 NotifiactionType = EnumPromptType.Success
 
                             };
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
 
                             // The encrypted password and account name are written only when
                             // remembering is on. ifUserPass is always written, so turning the
@@ -628,27 +628,27 @@ namespace IOTClient.ViewModel
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_NO_4"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent,
                                 NotifiactionType = EnumPromptType.Error
 
                             };
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                         }
                         else if (obj["code"].ToString() == "2")
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_NO_1"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent,
                                 NotifiactionType = EnumPromptType.Error
 
                             };
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                         }
                         else if (obj["code"].ToString() == "3")
                         {
@@ -667,28 +667,28 @@ namespace IOTClient.ViewModel
                         {
                             string tipsTitle = myresourcedictionary["Lang_Code_V_NO_3"] as string;
                             string tipsContent = DateTime.Now.ToString();
-                            Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                            Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                             {
                                 Title = tipsTitle,
                                 Content = tipsContent + "code:" + obj["code"].ToString(),
                                 NotifiactionType = EnumPromptType.Error
 
                             };
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                         }
                     }
                     else
                     {
                         string tipsTitle = myresourcedictionary["Lang_Code_V_OK_2"] as string;
                         string tipsContent = DateTime.Now.ToString();
-                        Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                        Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                         {
                             Title = tipsTitle,
                             Content = tipsContent,
                             NotifiactionType = EnumPromptType.Error
 
                         };
-                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                     }
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(false, ViewMessengers.ViewMessenger.user_main_busy_show2);
 
@@ -766,7 +766,7 @@ namespace IOTClient.ViewModel
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_V_OK"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
@@ -774,7 +774,7 @@ namespace IOTClient.ViewModel
 
                                     };
 
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(User_Account_Code, ViewMessengers.ViewMessenger.login_successful);
                                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", ViewMessengers.ViewMessenger.user_req_vertify_code_over);
                                 }
@@ -782,67 +782,67 @@ namespace IOTClient.ViewModel
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_V_NO_1"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 }
                                 else if (obj["code"].ToString() == "2")
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_V_NO_2"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 }
                                 else if (obj["code"].ToString() == "255")
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_V_NO_3"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 }
                                 else
                                 {
                                     string tipsTitle = myresourcedictionary["Lang_Code_V_NO_3"] as string;
                                     string tipsContent = DateTime.Now.ToString();
-                                    Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                    Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                     {
                                         Title = tipsTitle,
                                         Content = tipsContent,
                                         NotifiactionType = EnumPromptType.Error
 
                                     };
-                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                 }
                             }
                             else
                             {
                                 string tipsTitle = myresourcedictionary["Lang_Code_V_NO_3"] as string;
                                 string tipsContent = DateTime.Now.ToString();
-                                Controls.Metro.NotifiactionModel a = new Controls.Metro.NotifiactionModel
+                                Controls.Metro.NotifiactionModel notify = new Controls.Metro.NotifiactionModel
                                 {
                                     Title = tipsTitle,
                                     Content = tipsContent,
                                     NotifiactionType = EnumPromptType.Error
 
                                 };
-                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(a, ViewMessengers.ViewMessenger.user_main_notify_show);
+                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                             }
                         }
                         catch (Exception xe)

@@ -461,9 +461,9 @@ namespace IOTClient.ViewModel
                     // The device list stays masked until a dev_list_mask_end is sent. Every exit
                     // path, including the catch and both dialog answers, sends one.
                     Messenger.Default.Send<string>(myresourcedictionary["Lang_Cehck_OpenVPN"] as string, ViewMessenger.dev_list_mask_start);//就绪
-                    string oss = OpenVPNUtils.UtilsHelper.LocateOpenVPN();
+                    string openvpn_exe_path = OpenVPNUtils.UtilsHelper.LocateOpenVPN();
 
-                    if (oss == null)
+                    if (openvpn_exe_path == null)
                     {
                         //OpenVPN不存在，是否安装，不安装返回///////////////////////////////////
                         string MessageStr = myresourcedictionary["Lang_Tips"] as string;
@@ -494,7 +494,7 @@ namespace IOTClient.ViewModel
                     else
                     {
                         //存在，修改配置文件
-                        VPN_EXE_Path = oss;
+                        VPN_EXE_Path = openvpn_exe_path;
                         string app_path = System.Windows.Forms.Application.StartupPath + "\\OpenVPN-install-flie\\config";
                         StreamReader sr = new StreamReader(app_path + "\\client.ovpn");
                         string client_ovpn_str = sr.ReadToEnd();
@@ -516,9 +516,9 @@ namespace IOTClient.ViewModel
 
                         // The config directory is looked up from the executable path found above.
                         // null means the install is unusable, and the user is offered a reinstall.
-                        string oss_dir = OpenVPNUtils.UtilsHelper.LocateOpenVPNConfigDir(oss);
+                        string openvpn_config_dir = OpenVPNUtils.UtilsHelper.LocateOpenVPNConfigDir(openvpn_exe_path);
 
-                        if (oss_dir == null)
+                        if (openvpn_config_dir == null)
                         {
                             //目录异常，是否安装，不安装返回///////////////////////////////////
                             string MessageStr = myresourcedictionary["Lang_Tips"] as string;
@@ -551,12 +551,12 @@ namespace IOTClient.ViewModel
                         else
                         {
                             //目录OK
-                            System.IO.File.Copy(app_path + "\\client.ovpn", oss_dir + "\\client.ovpn", true);
-                            System.IO.File.Copy(app_path + "\\ca.crt", oss_dir + "\\ca.crt", true);
-                            System.IO.File.Copy(app_path + "\\client.crt", oss_dir + "\\client.crt", true);
-                            System.IO.File.Copy(app_path + "\\client.key", oss_dir + "\\client.key", true);
+                            System.IO.File.Copy(app_path + "\\client.ovpn", openvpn_config_dir + "\\client.ovpn", true);
+                            System.IO.File.Copy(app_path + "\\ca.crt", openvpn_config_dir + "\\ca.crt", true);
+                            System.IO.File.Copy(app_path + "\\client.crt", openvpn_config_dir + "\\client.crt", true);
+                            System.IO.File.Copy(app_path + "\\client.key", openvpn_config_dir + "\\client.key", true);
 
-                            VPN_Config_Path = oss_dir;
+                            VPN_Config_Path = openvpn_config_dir;
                             // Only after the files are in place does the connection get built,
                             // pointing at the copied client.ovpn.
                             OpenVPN_Init();
@@ -589,9 +589,9 @@ namespace IOTClient.ViewModel
             try
             {
                 //检测VPN环境///////////////////////////////////
-                string oss = OpenVPNUtils.UtilsHelper.LocateOpenVPN();
+                string openvpn_exe_path = OpenVPNUtils.UtilsHelper.LocateOpenVPN();
 
-                if (oss == null)
+                if (openvpn_exe_path == null)
                 {
                     //OpenVPN不存在，是否安装，不安装返回///////////////////////////////////
                     string MessageStr = myresourcedictionary["Lang_Tips"] as string;
@@ -609,7 +609,7 @@ namespace IOTClient.ViewModel
                 else
                 {
                     //存在，修改配置文件
-                    VPN_EXE_Path = oss;
+                    VPN_EXE_Path = openvpn_exe_path;
                     string app_path = System.Windows.Forms.Application.StartupPath + "\\OpenVPN-install-flie\\config";
                     StreamReader sr = new StreamReader(app_path + "\\client.ovpn");
                     string client_ovpn_str = sr.ReadToEnd();
@@ -624,9 +624,9 @@ namespace IOTClient.ViewModel
                     sw.WriteLine(client_ovpn_str);
                     sw.Close();
 
-                    string oss_dir = OpenVPNUtils.UtilsHelper.LocateOpenVPNConfigDir(oss);
+                    string openvpn_config_dir = OpenVPNUtils.UtilsHelper.LocateOpenVPNConfigDir(openvpn_exe_path);
 
-                    if (oss_dir == null)
+                    if (openvpn_config_dir == null)
                     {
                         //目录异常，是否安装，不安装返回///////////////////////////////////
                         DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
@@ -652,12 +652,12 @@ namespace IOTClient.ViewModel
                     else
                     {
                         //目录OK
-                        System.IO.File.Copy(app_path + "\\client.ovpn", oss_dir + "\\client.ovpn", true);
-                        System.IO.File.Copy(app_path + "\\ca.crt", oss_dir + "\\ca.crt", true);
-                        System.IO.File.Copy(app_path + "\\client.crt", oss_dir + "\\client.crt", true);
-                        System.IO.File.Copy(app_path + "\\client.key", oss_dir + "\\client.key", true);
+                        System.IO.File.Copy(app_path + "\\client.ovpn", openvpn_config_dir + "\\client.ovpn", true);
+                        System.IO.File.Copy(app_path + "\\ca.crt", openvpn_config_dir + "\\ca.crt", true);
+                        System.IO.File.Copy(app_path + "\\client.crt", openvpn_config_dir + "\\client.crt", true);
+                        System.IO.File.Copy(app_path + "\\client.key", openvpn_config_dir + "\\client.key", true);
                     }
-                    VPN_Config_Path = oss_dir;
+                    VPN_Config_Path = openvpn_config_dir;
                     OpenVPN_Init();
                     Messenger.Default.Send<string>("", ViewMessenger.dev_openvpn_decete_result);
                 }

@@ -114,20 +114,20 @@ namespace IOTClient.ViewModel
                 {
                     UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                     {
-                        string captitle = myresourcedictionary["Lang_Tips"] as string;
+                        string caption = myresourcedictionary["Lang_Tips"] as string;
                         string content = myresourcedictionary["Lang_remote_upgrade_none"] as string;
-                        AduMessageBox.Show(content, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        AduMessageBox.Show(content, caption, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                 }
                 else
                 {
                     UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                     {
-                        string captitle = myresourcedictionary["Lang_Tips"] as string;
+                        string caption = myresourcedictionary["Lang_Tips"] as string;
                         string content = myresourcedictionary["Lang_remote_upgrade_none"] as string;
                         // Owned by faterWindow, which stays null until user_main_window_owner has
                         // been received.
-                        AduMessageBox.Show(content, captitle, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
+                        AduMessageBox.Show(content, caption, MessageBoxButton.OK, MessageBoxImage.Warning, faterWindow);
                     }));
                 }
 
@@ -335,8 +335,8 @@ namespace IOTClient.ViewModel
                 {
                     UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                     {
-                        string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        string caption = myresourcedictionary["Lang_Tips"] as string;
+                        AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Error);
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
                     }));
@@ -402,8 +402,8 @@ namespace IOTClient.ViewModel
                     {
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
-                        string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        string caption = myresourcedictionary["Lang_Tips"] as string;
+                        AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                     UploadFileFlag = false;
                     Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -461,8 +461,8 @@ namespace IOTClient.ViewModel
                     {
                         UpgradeProcess = Visibility.Hidden;
                         Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
-                        string captitle = myresourcedictionary["Lang_Tips"] as string;
-                        AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        string caption = myresourcedictionary["Lang_Tips"] as string;
+                        AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                     UploadFileFlag = false;
                     Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -527,13 +527,12 @@ namespace IOTClient.ViewModel
                 {
                     UpgradeProcess = Visibility.Hidden;
                     Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
-                    double s = 0;
                     // Elapsed seconds, with milliseconds as the fraction. For example, 83450 ms
                     // shows as 83.45s.
-                    s = stopwatch.ElapsedMilliseconds / 1000.0;
-                    string captitle = myresourcedictionary["Lang_Tips"] as string;
+                    double seconds = stopwatch.ElapsedMilliseconds / 1000.0;
+                    string caption = myresourcedictionary["Lang_Tips"] as string;
                     string content = myresourcedictionary["Lang_Upgrade_completed_total_time"] as string;
-                    var result = AduMessageBox.Show(content + s.ToString() + "s", captitle, MessageBoxButton.OK, MessageBoxImage.Information);
+                    var result = AduMessageBox.Show(content + seconds.ToString() + "s", caption, MessageBoxButton.OK, MessageBoxImage.Information);
                     // user_ssh_update_over is sent only when the success box is closed with OK.
                     if (result == MessageBoxResult.OK)
                     {
@@ -557,8 +556,8 @@ namespace IOTClient.ViewModel
                 {
                     UpgradeProcess = Visibility.Hidden;
                     Upgrade_Text = myresourcedictionary["Lang_Update"] as string;
-                    string captitle = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                    string caption = myresourcedictionary["Lang_Tips"] as string;
+                    AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Error);
                 }));
                 UploadFileFlag = false;
                 Messenger.Default.Send(string.Empty, ViewMessenger.user_ssh_update_end);
@@ -648,8 +647,8 @@ namespace IOTClient.ViewModel
                 // messenger callback.
                 UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
-                    string captitle = "ssh";
-                    AduMessageBox.Show(ex.Message, captitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    string caption = "ssh";
+                    AduMessageBox.Show(ex.Message, caption, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }));
             }
         }
