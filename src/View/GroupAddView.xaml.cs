@@ -179,7 +179,7 @@ namespace IOTClient.View
         {
             try
             {
-                // get list of all used css
+                // The culture and file of the chosen language
                 string requestedCulture = "";
                 // Only 0 (zh-cn) and 1 (en-us) are mapped.
                 switch (language_use)
@@ -198,20 +198,20 @@ namespace IOTClient.View
                     "pack://application:,,,/IOTClient;component/Langs/" + requestedCulture + ".xaml");
                 // The snapshot is taken before any add or remove, so changing MergedDictionaries
                 // below does not disturb this list.
-                List<ResourceDictionary> allStyles = System.Windows.Application.Current.Resources.MergedDictionaries.Where(x => x.Source.OriginalString.Contains("Langs")).ToList();
+                List<ResourceDictionary> langDictionaries = System.Windows.Application.Current.Resources.MergedDictionaries.Where(x => x.Source.OriginalString.Contains("Langs")).ToList();
 
-                // load new style sheet         
-                if (!allStyles.Exists(x => x.Source.OriginalString.Contains(requestedCulture)))
+                // Merge the chosen language dictionary
+                if (!langDictionaries.Exists(x => x.Source.OriginalString.Contains(requestedCulture)))
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
 
-                // remove all non active style sheets
-                for (int i = allStyles.Count() - 1; i >= 0; i--)
+                // Remove the other language dictionaries
+                for (int i = langDictionaries.Count() - 1; i >= 0; i--)
                 {
-                    ResourceDictionary style = allStyles[i];
+                    ResourceDictionary dic = langDictionaries[i];
                     // Language dictionaries other than the requested one are removed from the
                     // app-wide resources.
-                    if (style.Source.OriginalString != dict.Source.OriginalString)
-                        System.Windows.Application.Current.Resources.MergedDictionaries.Remove(style);
+                    if (dic.Source.OriginalString != dict.Source.OriginalString)
+                        System.Windows.Application.Current.Resources.MergedDictionaries.Remove(dic);
                 }
 
                 //初始化对象

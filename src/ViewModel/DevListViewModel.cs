@@ -400,10 +400,10 @@ namespace IOTClient.ViewModel
                 Share_Dev_To_User(x);
             }, false);
             // The model is stored before ShowDialog blocks. The share result handler reads
-            // single_sub_user when the user confirms.
+            // share_single_dev when the user confirms.
             Messenger.Default.Register<DevDataModel>(this, ViewMessengers.ViewMessenger.user_share_user_single_show, (x) =>
             {
-                single_sub_user = x;
+                share_single_dev = x;
                 shareSingleDevWindow.devId.Text = x.sn;
                 shareSingleDevWindow.Owner = faterWindow;
                 shareSingleDevWindow.ShowDialog();
@@ -918,7 +918,7 @@ namespace IOTClient.ViewModel
         bool refresh_group_process = false;
         bool refresh_group_process2 = false;
         bool single_sub_user_req = false;
-        DevDataModel single_sub_user = null;
+        DevDataModel share_single_dev = null;
 
         /// <summary>
         /// This handles web, flow-editor and fuxa requests alike, with only the port differing. It
@@ -1536,7 +1536,7 @@ namespace IOTClient.ViewModel
         }
 
         /// <summary>
-        /// This shares the device stored in single_sub_user, set when the dialog was opened, with
+        /// This shares the device stored in share_single_dev, set when the dialog was opened, with
         /// shareUser.
         /// </summary>
         private async void Share_Dev_To_Single_User(string shareUser)
@@ -1552,8 +1552,8 @@ namespace IOTClient.ViewModel
 
                     var post_body = new
                     {                    
-                        sn = single_sub_user.sn,
-                        psk = single_sub_user.psk,
+                        sn = share_single_dev.sn,
+                        psk = share_single_dev.psk,
                         user =Username,
                         subUser = shareUser,
                         projectId = Properties.Settings.Default.http_dev_model
@@ -1586,34 +1586,34 @@ namespace IOTClient.ViewModel
                             switch (jsonObj.code)
                             {
                                 case 0 :
-                                    Refresh_Group(single_sub_user.groupId);
+                                    Refresh_Group(share_single_dev.groupId);
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_0"] as string;
-                                    notify.Content = MessageStr1+single_sub_user.sn;
+                                    notify.Content = MessageStr1+share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 1:
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_1"] as string;
-                                    notify.Content = MessageStr1 + single_sub_user.sn;
+                                    notify.Content = MessageStr1 + share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 2:
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_2"] as string;
-                                    notify.Content = MessageStr1 + single_sub_user.sn;
+                                    notify.Content = MessageStr1 + share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 3:
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_3"] as string;
-                                    notify.Content = MessageStr1 + single_sub_user.sn;
+                                    notify.Content = MessageStr1 + share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 4:
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_4"] as string;
-                                    notify.Content = MessageStr1 + single_sub_user.sn;
+                                    notify.Content = MessageStr1 + share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 5:
                                     MessageStr1 = myresourcedictionary["Share_Dev_To_Single_User_Faile_5"] as string;
-                                    notify.Content = MessageStr1 + single_sub_user.sn;
+                                    notify.Content = MessageStr1 + share_single_dev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                             }
@@ -1646,7 +1646,7 @@ namespace IOTClient.ViewModel
         /// This revokes sharing for one device. Code 0 shows nothing, codes 1 to 4 and 255 show
         /// their resource text, and other codes are ignored.
         /// </summary>
-        private async void Un_Share_Dev_To_Single_User(DevDataModel unshareUser)
+        private async void Un_Share_Dev_To_Single_User(DevDataModel unshareDev)
         {
             //撤销分享，传参：设备的sn.psk,user
             try
@@ -1659,8 +1659,8 @@ namespace IOTClient.ViewModel
 
                     var post_body = new
                     {
-                        sn = unshareUser.sn,
-                        psk = unshareUser.psk,
+                        sn = unshareDev.sn,
+                        psk = unshareDev.psk,
                         user = Username,
                         projectId = Properties.Settings.Default.http_dev_model
                     };
@@ -1690,27 +1690,27 @@ namespace IOTClient.ViewModel
                             {
                                 case 1:
                                     MessageStr1 = myresourcedictionary["Un_Share_Dev_To_Single_User_Faile_1"] as string;
-                                    notify.Content = MessageStr1 + unshareUser.sn;
+                                    notify.Content = MessageStr1 + unshareDev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 2:
                                     MessageStr1 = myresourcedictionary["Un_Share_Dev_To_Single_User_Faile_2"] as string;
-                                    notify.Content = MessageStr1 + unshareUser.sn;
+                                    notify.Content = MessageStr1 + unshareDev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 3:
                                     MessageStr1 = myresourcedictionary["Un_Share_Dev_To_Single_User_Faile_3"] as string;
-                                    notify.Content = MessageStr1 + unshareUser.sn;
+                                    notify.Content = MessageStr1 + unshareDev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 4:
                                     MessageStr1 = myresourcedictionary["Un_Share_Dev_To_Single_User_Faile_4"] as string;
-                                    notify.Content = MessageStr1 + unshareUser.sn;
+                                    notify.Content = MessageStr1 + unshareDev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;                                
                                 case 255:
                                     MessageStr1 = myresourcedictionary["Un_Share_Dev_To_Single_User_Faile_5"] as string;
-                                    notify.Content = MessageStr1 + unshareUser.sn;
+                                    notify.Content = MessageStr1 + unshareDev.sn;
                                     Messenger.Default.Send<NotifiactionModel>(notify, ViewMessengers.ViewMessenger.user_main_notify_show);
                                     break;
                                 case 0:
@@ -3526,8 +3526,8 @@ namespace IOTClient.ViewModel
         /// </summary>
         private string servertext = Properties.Settings.Default.mqttServer;
         private int server_port = 1883;
-        private string u_sername = "<mqtt-username>";
-        private string p_assword = "<mqtt-password>";
+        private string mqtt_username = "<mqtt-username>";
+        private string mqtt_password = "<mqtt-password>";
         private string subTongPei = "client/device/eg8000/#";
         
         
@@ -3556,7 +3556,7 @@ namespace IOTClient.ViewModel
                         .WithTcpServer(servertext, server_port)
                         .WithProtocolVersion(MqttProtocolVersion.V311)
                         .WithClientId(Username)
-                        .WithCredentials(u_sername, p_assword)
+                        .WithCredentials(mqtt_username, mqtt_password)
                         .WithKeepAlivePeriod(TimeSpan.FromSeconds(60))
                         .Build();
                 mqttClient = factory.CreateMqttClient();

@@ -366,19 +366,19 @@ namespace IOTClient.ViewModel
                 }
 
                 var ResourceDic = new ResourceDictionary { Source = new Uri("pack://application:,,,/IOTClient;component/Langs/" + requestedCulture + ".xaml") };
-                var oldResourcePath = System.Windows.Application.Current.Resources.MergedDictionaries.ToList().Where(x => x.Source.OriginalString.Contains("Langs")).ToList();
+                var langDictionaries = System.Windows.Application.Current.Resources.MergedDictionaries.Where(x => x.Source.OriginalString.Contains("Langs")).ToList();
                 // Adds the new language dictionary only when no merged dictionary for that culture
                 // is present, so repeated switches don't stack copies.
-                if (!oldResourcePath.Exists(x => x.Source.OriginalString.Contains(requestedCulture)))
+                if (!langDictionaries.Exists(x => x.Source.OriginalString.Contains(requestedCulture)))
                 {
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(ResourceDic);
                 }
-                for (int i = oldResourcePath.Count() - 1; i >= 0; i--)
+                for (int i = langDictionaries.Count() - 1; i >= 0; i--)
                 {
-                    var res = oldResourcePath[i];
-                    if (res.Source.OriginalString != ResourceDic.Source.OriginalString)
+                    var dic = langDictionaries[i];
+                    if (dic.Source.OriginalString != ResourceDic.Source.OriginalString)
                     {
-                        System.Windows.Application.Current.Resources.MergedDictionaries.Remove(res);
+                        System.Windows.Application.Current.Resources.MergedDictionaries.Remove(dic);
                     }
                 }
                 // Private copy used for message box text; it is replaced rather than edited, so

@@ -87,7 +87,7 @@ namespace IOTClient.ViewModel
         /// </summary>
         private int open_remote_ret = 0;
 
-        private bool check_openvpn_eir = false;
+        private bool check_openvpn_environment = false;
         private bool check_user_install_OpenVPN = false;
 
         private string _VPN_EXE_Path = "";
@@ -111,7 +111,7 @@ namespace IOTClient.ViewModel
             Messenger.Default.Register<DevDataModel>(this, ViewMessenger.user_vpn_single_dev, (x) =>
             {
                 devDataModel = x;
-                check_openvpn_eir = true;
+                check_openvpn_environment = true;
                 clear_log = true;
             });
             // A close request is ignored until a connection object exists. It only acts on a
@@ -175,7 +175,7 @@ namespace IOTClient.ViewModel
             {
                 Connect_To_Des_OpenVPN_Server();
                 User_Clear_Log();
-                Check_OpenVPN_Eir();
+                Check_OpenVPN_Environment();
                 Check_User_Install_OpenVPN();
                 Thread.Sleep(1);
             }
@@ -248,7 +248,7 @@ namespace IOTClient.ViewModel
 
         /// <summary>
         /// m_file points to client.ovpn in OpenVPN's own config directory, the copy made in
-        /// Check_OpenVPN_Eir. Call this only after VPN_Config_Path has been set there. Each call
+        /// Check_OpenVPN_Environment. Call this only after VPN_Config_Path has been set there. Each call
         /// builds a new connection object and subscribes to its state changes.
         /// </summary>
         private void OpenVPN_Init()
@@ -451,13 +451,13 @@ namespace IOTClient.ViewModel
         /// The flag is cleared first, so a failed detection is not retried on every pass. It runs
         /// again only on a new device selection or after an installer finishes.
         /// </summary>
-        private void Check_OpenVPN_Eir()
+        private void Check_OpenVPN_Environment()
         {
             try
             {
-                if (check_openvpn_eir)
+                if (check_openvpn_environment)
                 {
-                    check_openvpn_eir = false;
+                    check_openvpn_environment = false;
                     // The device list stays masked until a dev_list_mask_end is sent. Every exit
                     // path, including the catch and both dialog answers, sends one.
                     Messenger.Default.Send<string>(myresourcedictionary["Lang_Cehck_OpenVPN"] as string, ViewMessenger.dev_list_mask_start);//就绪
@@ -562,7 +562,7 @@ namespace IOTClient.ViewModel
                             OpenVPN_Init();
                             Messenger.Default.Send<string>("", ViewMessenger.dev_openvpn_decete_result);//解析成功
 
-                            check_openvpn_eir = false;
+                            check_openvpn_environment = false;
                             Messenger.Default.Send<string>("", ViewMessenger.dev_list_mask_end);//就绪
                         }
                     }
@@ -723,7 +723,7 @@ namespace IOTClient.ViewModel
                     check_user_install_OpenVPN = false;
                     Messenger.Default.Send<string>("", ViewMessenger.dev_list_mask_end);//就绪
 
-                    check_openvpn_eir = true;
+                    check_openvpn_environment = true;
                 }
             }
             catch (Exception ex)

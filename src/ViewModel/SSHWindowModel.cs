@@ -45,7 +45,7 @@ namespace IOTClient.ViewModel
 
         private string _IP_Text = "192.168.0.139";
         private string _Port_Text = "1234";
-        private int _Port_ = 22;
+        private int _SSH_Port = 22;
         private string _Upgrade_Text = "升级";
         private int _UpgradeValue = 0;
         private Visibility _UpgradeProcess = Visibility.Hidden;
@@ -53,7 +53,7 @@ namespace IOTClient.ViewModel
         private string _Dev_SN = "";
 
         /// <summary>
-        /// Both clients are replaced in upgradeSSH with clients for IP_Text and Port_ before any
+        /// Both clients are replaced in upgradeSSH with clients for IP_Text and SSH_Port before any
         /// connection is made.
         /// </summary>
         ScpClient scpClient = new ScpClient("192.168.0.139", 22, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
@@ -90,12 +90,12 @@ namespace IOTClient.ViewModel
         {
 
             // A device selection only copies address, port, name and serial. The clients are
-            // rebuilt from IP_Text and Port_ at the start of each run, so a new selection applies
+            // rebuilt from IP_Text and SSH_Port at the start of each run, so a new selection applies
             // to the next upgrade.
             Messenger.Default.Register<DevDataModel>(this, ViewMessenger.user_ssh_single_dev, x =>
             {
                 IP_Text = x.frpAddr;
-                Port_ = x.sshPort;
+                SSH_Port = x.sshPort;
                 Dev_Name = x.name;
                 Dev_SN = x.sn;
             });
@@ -221,13 +221,13 @@ namespace IOTClient.ViewModel
             }
         }
 
-        public int Port_
+        public int SSH_Port
         {
-            get => _Port_;
+            get => _SSH_Port;
             set
             {
-                Set(ref _Port_, value);
-                RaisePropertyChanged("Port_");
+                Set(ref _SSH_Port, value);
+                RaisePropertyChanged("SSH_Port");
             }
         }
 
@@ -303,8 +303,8 @@ namespace IOTClient.ViewModel
             if (!UploadFileFlag)
                 return;
             // Fresh clients for each run pick up the device chosen through user_ssh_single_dev.
-            scpClient = new ScpClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
-            sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+            scpClient = new ScpClient(IP_Text, SSH_Port, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+            sshClient = new SshClient(IP_Text, SSH_Port, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
             try
             {
                 Stopwatch stopwatch = new Stopwatch();
@@ -323,7 +323,7 @@ namespace IOTClient.ViewModel
                 {
                     if (!sshClient.IsConnected)
                     {
-                        sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+                        sshClient = new SshClient(IP_Text, SSH_Port, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         sshClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
@@ -388,7 +388,7 @@ namespace IOTClient.ViewModel
                 {
                     if (!scpClient.IsConnected)
                     {
-                        scpClient = new ScpClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+                        scpClient = new ScpClient(IP_Text, SSH_Port, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         scpClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
@@ -447,7 +447,7 @@ namespace IOTClient.ViewModel
                     // reconnects with a new client.
                     if (!sshClient.IsConnected)
                     {
-                        sshClient = new SshClient(IP_Text, Port_, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
+                        sshClient = new SshClient(IP_Text, SSH_Port, Properties.Settings.Default.sshUser, Properties.Settings.Default.sshPassword);
                         sshClient.Connect();
                         UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
