@@ -40,11 +40,11 @@ namespace IOTClient.View {
             // appear in list order.
             Messenger.Default.Register<List<GroupItem>>(this, ViewMessenger.user_update_group_ret, x => {
                 this.listItem = x;
-                ObservableCollection<string> arrayList = new ObservableCollection<string>();
+                ObservableCollection<string> groupNames = new ObservableCollection<string>();
                 foreach (var item in x) {
-                    arrayList.Add(item.name);
+                    groupNames.Add(item.name);
                 }
-                groupName.ItemsSource = arrayList;
+                groupName.ItemsSource = groupNames;
             });
 
             Messenger.Default.Register<Window>(this, ViewMessenger.user_main_window_owner, x => {

@@ -64,10 +64,10 @@ namespace IOTClient.ViewModel
         private string _DevName = "";
         private string _Username = "";
         /// <summary>
-        /// This holds a group name, not an id. Add_Dev_Req matches it against GroupItem.name to
-        /// find the id that gets posted.
+        /// The selected group's name. Add_Dev_Req matches it against GroupItem.name to find the id
+        /// that gets posted.
         /// </summary>
-        private string _groupId = "";
+        private string _groupName = "";
 
 
         #region 忙动作
@@ -174,7 +174,7 @@ namespace IOTClient.ViewModel
                     DevSN = "";
                     DevPSK = "";
                     DevName = "";
-                    // Reset leaves GroupId and Username as they are.
+                    // Reset leaves GroupName and Username as they are.
                     Group_select = -1;
                     break;
             }
@@ -234,7 +234,7 @@ namespace IOTClient.ViewModel
                     // empty and is posted that way.
                     foreach (GroupItem g in GroupList)
                     {
-                        if (g.name == GroupId)
+                        if (g.name == GroupName)
                         {
                             groupId = g.id;
                             break;
@@ -409,11 +409,11 @@ namespace IOTClient.ViewModel
 
             set { Set(ref _Username, value); }
         }
-        public string GroupId
+        public string GroupName
         {
-            get { return _groupId; }
+            get { return _groupName; }
 
-            set { Set(ref _groupId, value); }
+            set { Set(ref _groupName, value); }
         }
 
 
