@@ -262,9 +262,9 @@ namespace IOTClient.ViewModel
                     {
                         DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                         {
-                            var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
+                            var failStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                             string tip = myresourcedictionary["Lang_Please_check_the_network"] as string;
-                            AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                            AduMessageBox.Show(tip, failStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                         }));
                     }
                     else
@@ -309,10 +309,10 @@ namespace IOTClient.ViewModel
                                     // when the reply was parsed.
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                                     {
-                                        var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
+                                        var failStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                                         string tip = myresourcedictionary["Lang_Adding_device_No_record"] as string;
                                         tip = "SN:" + DevSN + tip;
-                                        AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                        AduMessageBox.Show(tip, failStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
                                 }
                                 break;
@@ -320,10 +320,10 @@ namespace IOTClient.ViewModel
                                 {
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                                     {
-                                        var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
+                                        var failStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                                         string tip = myresourcedictionary["Lang_Adding_device_Password_error"] as string;
                                         tip = "SN:" + DevSN + tip;
-                                        AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                        AduMessageBox.Show(tip, failStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
                                 }
                                 break;
@@ -331,11 +331,11 @@ namespace IOTClient.ViewModel
                                 {
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                                     {
-                                        var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
+                                        var failStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                                         string tip = myresourcedictionary["Lang_Adding_device_Has_been_registered_by_this_account"] as string;
 
                                         tip = "SN:" + DevSN + tip;
-                                        AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                        AduMessageBox.Show(tip, failStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
                                 }
                                 break;
@@ -343,11 +343,11 @@ namespace IOTClient.ViewModel
                                 {
                                     DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                                     {
-                                        var espStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
+                                        var failStr = myresourcedictionary["Lang_Failed_to_add_device"] as string;
                                         string tip = myresourcedictionary["Lang_Adding_device_Has_been_registered_by_other_users"] as string;
                                         tip += "\r\ncode:" + addCode;
                                         tip = "SN:" + DevSN + tip;
-                                        AduMessageBox.Show(tip, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                                        AduMessageBox.Show(tip, failStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                                     }));
                                 }
                                 break;
@@ -367,8 +367,8 @@ namespace IOTClient.ViewModel
                 Messenger.Default.Send<bool>(false, ViewMessenger.user_main_busy_show);
                 DispatcherHelper.DispatcherHelper.ViewModelUIDispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal, new MethodInvoker(() =>
                 {
-                    var espStr = myresourcedictionary["Lang_Tips"] as string;
-                    AduMessageBox.Show(e.Message, espStr, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
+                    var caption = myresourcedictionary["Lang_Tips"] as string;
+                    AduMessageBox.Show(e.Message, caption, System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation, faterWindow);
                 }));
             }
         }
